@@ -1,0 +1,138 @@
+// Stand-in for Unity's UnityEngine.Transform: the hierarchy, and positions and rotations
+// (no scale) relative to the parent.
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public partial class Transform : Component, IEnumerable
+    {
+        internal readonly List<Transform> children = new List<Transform>();
+        private Transform _parent;
+
+        public Vector3 localPosition { get; set; }
+
+        public Quaternion localRotation { get; set; } = Quaternion.identity;
+
+        public Vector3 localScale { get; set; } = Vector3.one;
+
+        public Transform parent
+        {
+            get { return _parent; }
+            set { SetParent(value); }
+        }
+
+        public Transform root => _parent == null ? this : _parent.root;
+
+        public int childCount => children.Count;
+
+        public Vector3 position
+        {
+            get { return _parent == null ? localPosition : _parent.position + _parent.rotation * localPosition; }
+            set { localPosition = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * (value - _parent.position); }
+        }
+
+        public Quaternion rotation
+        {
+            get { return _parent == null ? localRotation : _parent.rotation * localRotation; }
+            set { localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
+        }
+
+        public Vector3 forward => rotation * Vector3.forward;
+
+        public Vector3 right => rotation * Vector3.right;
+
+        public Vector3 up => rotation * Vector3.up;
+
+        public Transform GetChild(int index)
+        {
+            return children[index];
+        }
+
+        public void SetParent(Transform p)
+        {
+            SetParent(p, true);
+        }
+
+        public void SetParent(Transform p, bool worldPositionStays)
+        {
+            var worldPosition = position;
+            var worldRotation = rotation;
+            var wasActive = gameObject.activeInHierarchy;
+            _parent?.children.Remove(this);
+            _parent = p;
+            p?.children.Add(this);
+            if (p != null)
+            {
+                gameObject.sceneData = p.root.gameObject.sceneData;
+                if (p.gameObject.isAsset && !gameObject.isAsset)
+                {
+                    Engine.MakePrefab(gameObject);
+                }
+            }
+            if (worldPositionStays)
+            {
+                position = worldPosition;
+                rotation = worldRotation;
+            }
+            if (wasActive != gameObject.activeInHierarchy)
+            {
+                Engine.ActivationChanged(gameObject, !wasActive);
+            }
+        }
+
+        public bool IsChildOf(Transform p)
+        {
+            for (var t = this; t != null; t = t._parent)
+            {
+                if (t == p)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        public Transform Find(string n)
+        {
+            return children.FirstOrDefault(x => x.name == n);
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            return children.ToList().GetEnumerator();
+        }
+
+        internal IEnumerable<Transform> SelfAndDescendants()
+        {
+            yield return this;
+            foreach (var child in children.ToArray())
+            {
+                foreach (var t in child.SelfAndDescendants())
+                {
+                    yield return t;
+                }
+            }
+        }
+
+        /// <summary>
+        /// A replacing transform (RectTransform) takes the old one's place in the hierarchy.
+        /// </summary>
+        internal void TakeOver(Transform old)
+        {
+            localPosition = old.localPosition;
+            localRotation = old.localRotation;
+            _parent = old._parent;
+            if (_parent != null)
+            {
+                _parent.children[_parent.children.IndexOf(old)] = this;
+            }
+            foreach (var child in old.children)
+            {
+                child._parent = this;
+                children.Add(child);
+            }
+        }
+    }
+}
