@@ -1,6 +1,6 @@
+using System;
 using System.Linq;
 using PropHunt.GameStages;
-using PropHunt.Net;
 using PropHunt.UI.Messaging;
 using UniRx;
 using UnityEngine;

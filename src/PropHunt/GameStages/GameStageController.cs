@@ -2,14 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using DG.DemiLib;
-using PropHunt.Bots;
 using PropHunt.GameStages;
-using PropHunt.States;
 using PropHunt.UI.Messaging;
-using TheraBytes.BetterUi;
 using UniRx;
-using UniRx.Triggers;
 using UnityEngine;
 using OneLine;
 

@@ -8,7 +8,6 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Unity.Linq;
-using UnityEngine.Advertisements;
 using Facebook.Unity;
 
 

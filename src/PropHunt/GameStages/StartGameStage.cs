@@ -1,0 +1,6 @@
+namespace PropHunt.GameStages
+{
+    public class StartGameStage : GameStage
+    {
+    }
+}
