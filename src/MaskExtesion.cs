@@ -44,7 +44,7 @@ public static class MaskExtesion
 	/// <summary>
 	/// assign given type to the mask
 	/// </summary>
-	public static void SetType(this EMGunType mask, GunType type)
+	public static void SetType(ref this EMGunType mask, GunType type)
 	{
 		EMGunType flag = type.GetFlagValue();
 		mask |= flag;
@@ -53,7 +53,7 @@ public static class MaskExtesion
 	/// <summary>
 	/// remove given type to the mask
 	/// </summary>
-	public static void UnsetType(this EMGunType mask, GunType type)
+	public static void UnsetType(ref this EMGunType mask, GunType type)
 	{
 		EMGunType flag = type.GetFlagValue();
 		mask &= ~flag;
@@ -62,7 +62,7 @@ public static class MaskExtesion
 	/// <summary>
 	/// if the mask has type then remove it, if not, assign it to the mask
 	/// </summary>
-	public static void ToggleType(this EMGunType mask, GunType type)
+	public static void ToggleType(ref this EMGunType mask, GunType type)
 	{
 		EMGunType flag = type.GetFlagValue();
 		mask ^= flag;
