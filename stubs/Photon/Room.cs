@@ -1,0 +1,94 @@
+// Stand-in for Photon PUN 1's Room: the joined room, its players, custom properties and (a
+// stand-in-only view) the events kept in its cache.
+using System.Collections.Generic;
+using ExitGames.Client.Photon;
+
+public partial class Room
+{
+    private readonly Hashtable customProperties = new Hashtable();
+    internal readonly List<PhotonPlayer> players = new List<PhotonPlayer>();
+    internal readonly List<CachedEvent> cachedEvents = new List<CachedEvent>();
+    internal PhotonPlayer masterClient;
+    internal int lastActorId;
+
+    internal Room(string roomName, int maxPlayers)
+    {
+        Name = roomName;
+        MaxPlayers = maxPlayers;
+    }
+
+    public string Name { get; private set; }
+
+    /// <summary>
+    /// 0 means no limit.
+    /// </summary>
+    public int MaxPlayers { get; set; }
+
+    public int PlayerCount
+    {
+        get { return players.Count; }
+    }
+
+    public Hashtable CustomProperties
+    {
+        get { return customProperties; }
+    }
+
+    /// <summary>
+    /// Stand-in only: the events the room keeps for players who join later, in the order they
+    /// were raised (RaiseEvent with AddToRoomCache / AddToRoomCacheGlobal adds one,
+    /// RemoveFromRoomCache removes those of its code).
+    /// </summary>
+    public IReadOnlyList<CachedEvent> CachedEvents
+    {
+        get { return cachedEvents; }
+    }
+
+    /// <summary>
+    /// Merges the given properties into the room's (a null value removes the key); every
+    /// Photon.PunBehaviour then gets OnPhotonCustomRoomPropertiesChanged(changed).
+    /// </summary>
+    public void SetCustomProperties(Hashtable propertiesToSet)
+    {
+        if (propertiesToSet == null)
+        {
+            return;
+        }
+        var changed = PhotonNetwork.MergeProperties(customProperties, propertiesToSet);
+        if (PhotonNetwork.room == this)
+        {
+            PhotonNetwork.SendToPunBehaviours(x => x.OnPhotonCustomRoomPropertiesChanged(changed));
+        }
+    }
+
+    public override string ToString()
+    {
+        return "Room: '" + Name + "' " + PlayerCount + "/" + MaxPlayers;
+    }
+
+    /// <summary>
+    /// Stand-in only: one event of the room's cache.
+    /// </summary>
+    public sealed class CachedEvent
+    {
+        internal CachedEvent(byte code, object content, int senderId, EventCaching cachingOption)
+        {
+            Code = code;
+            Content = content;
+            SenderId = senderId;
+            CachingOption = cachingOption;
+        }
+
+        public byte Code { get; private set; }
+
+        public object Content { get; private set; }
+
+        public int SenderId { get; private set; }
+
+        /// <summary>
+        /// AddToRoomCache (kept while its sender is in the room) or AddToRoomCacheGlobal (kept
+        /// for the room's life).
+        /// </summary>
+        public EventCaching CachingOption { get; private set; }
+    }
+}
