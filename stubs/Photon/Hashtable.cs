@@ -1,5 +1,5 @@
-// Stand-in for Photon's ExitGames.Client.Photon.Hashtable (a dictionary whose missing keys read
-// null) and PUN 1's Extensions.Merge.
+// Stand-in for Photon PUN 1's ExitGames.Client.Photon.Hashtable (a dictionary whose missing keys
+// read null) and its Extensions.Merge.
 using System.Collections;
 using System.Collections.Generic;
 

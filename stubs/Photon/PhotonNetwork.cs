@@ -2,9 +2,9 @@
 // are stood in (the host adds remote players and delivers their events through OnEventCall).
 using System;
 using System.Collections;
-using Hashtable = ExitGames.Client.Photon.Hashtable;
 using System.Linq;
 using UnityEngine;
+using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 public static partial class PhotonNetwork
 {
