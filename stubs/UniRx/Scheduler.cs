@@ -1,0 +1,134 @@
+// Stand-in for UniRx's UniRx.IScheduler and UniRx.Scheduler: the main-thread schedulers, here
+// virtual-time schedulers that follow the engine's clock.
+using System;
+using System.Reactive.Concurrency;
+using RxDisposable = System.Reactive.Disposables.Disposable;
+using RxScheduler = System.Reactive.Concurrency.IScheduler;
+
+namespace UniRx
+{
+    public interface IScheduler
+    {
+        DateTimeOffset Now { get; }
+    }
+
+    public static class Scheduler
+    {
+        // Follows Time.time; the default scheduler of Timer, Delay, Throttle and ThrottleFirst.
+        public static IScheduler MainThread
+        {
+            get { return MainThreadDispatcher.MainThread; }
+        }
+
+        // Follows Time.unscaledTime.
+        public static IScheduler MainThreadIgnoreTimeScale
+        {
+            get { return MainThreadDispatcher.MainThreadIgnoreTimeScale; }
+        }
+
+        internal static RxScheduler ToRx(IScheduler scheduler)
+        {
+            RxScheduler result = scheduler as RxScheduler;
+            if (result == null)
+            {
+                throw new ArgumentException("Only the schedulers of UniRx.Scheduler can be used.", "scheduler");
+            }
+            return result;
+        }
+    }
+
+    // A System.Reactive scheduler over a HistoricalScheduler that the dispatcher advances to the
+    // engine's clock each frame. Outside that advance, Now is the engine's time of this frame, so
+    // a due time counts from the moment of the call. A failing action is logged, as Unity does.
+    internal sealed class EngineScheduler : IScheduler, RxScheduler
+    {
+        private static readonly DateTimeOffset Origin = new DateTimeOffset(2000, 1, 1, 0, 0, 0, TimeSpan.Zero);
+
+        private readonly Func<float> engineTime;
+        private HistoricalScheduler clock;
+        private bool advancing;
+
+        internal EngineScheduler(Func<float> engineTime)
+        {
+            this.engineTime = engineTime;
+            Reset();
+        }
+
+        public DateTimeOffset Now
+        {
+            get { return advancing ? clock.Clock : EngineNow(); }
+        }
+
+        // Forgets every pending action and restarts from the engine's time.
+        internal void Reset()
+        {
+            clock = new HistoricalScheduler(EngineNow());
+            advancing = false;
+        }
+
+        // Runs, in time order, every action due up to the engine's time.
+        internal void Advance()
+        {
+            DateTimeOffset target = EngineNow();
+            if (target <= clock.Clock)
+            {
+                return;
+            }
+            advancing = true;
+            try
+            {
+                clock.AdvanceTo(target);
+            }
+            finally
+            {
+                advancing = false;
+            }
+        }
+
+        public IDisposable Schedule<TState>(TState state, Func<RxScheduler, TState, IDisposable> action)
+        {
+            return clock.ScheduleAbsolute(state, Now, Guard(action));
+        }
+
+        public IDisposable Schedule<TState>(TState state, TimeSpan dueTime, Func<RxScheduler, TState, IDisposable> action)
+        {
+            if (dueTime < TimeSpan.Zero)
+            {
+                dueTime = TimeSpan.Zero;
+            }
+            return clock.ScheduleAbsolute(state, Now + dueTime, Guard(action));
+        }
+
+        public IDisposable Schedule<TState>(TState state, DateTimeOffset dueTime, Func<RxScheduler, TState, IDisposable> action)
+        {
+            if (dueTime < clock.Clock)
+            {
+                dueTime = clock.Clock;
+            }
+            return clock.ScheduleAbsolute(state, dueTime, Guard(action));
+        }
+
+        private Func<RxScheduler, TState, IDisposable> Guard<TState>(Func<RxScheduler, TState, IDisposable> action)
+        {
+            return (_, state) =>
+            {
+                try
+                {
+                    return action(this, state);
+                }
+                catch (Exception e)
+                {
+                    MainThreadDispatcher.Report(e);
+                    return RxDisposable.Empty;
+                }
+            };
+        }
+
+        // Engine seconds, rounded to 0.1 ms so that float drift does not move a due time to the
+        // next frame.
+        private DateTimeOffset EngineNow()
+        {
+            return Origin + TimeSpan.FromTicks((long)Math.Round(engineTime() * 10000.0) * 1000);
+        }
+    }
+}
