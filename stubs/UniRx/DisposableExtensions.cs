@@ -47,14 +47,12 @@ namespace UniRx
     }
 
     // The hidden component AddTo(Component) puts on a GameObject: its OnDestroy disposes what was
-    // added. On an object never active (no Awake, so no OnDestroy in Unity), each frame checks
-    // whether it has been destroyed until it awakes.
+    // added. On an object not yet awoken (inactive: no OnDestroy if destroyed so), each frame
+    // checks whether it has been destroyed until it awakes.
     internal sealed class DisposeOnDestroy : MonoBehaviour
     {
         [NonSerialized]
         private CompositeDisposable disposables;
-        [NonSerialized]
-        private bool awoken;
         [NonSerialized]
         private bool watched;
 
@@ -80,11 +78,6 @@ namespace UniRx
                 return false;
             }
             return !awoken;
-        }
-
-        private void Awake()
-        {
-            awoken = true;
         }
 
         private void OnDestroy()
