@@ -3,16 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using ExitGames.Client.Photon;
 using Facebook.Unity;
-using MEC;
-using Priledex;
 using PropHunt;
 using PropHunt.Advertisement;
 using PropHunt.Analytics;
-using PropHunt.Analytics.Firebase;
-using PropHunt.Tutorial;
 using PropHunt.UI;
 using UnityEngine;
-using UnityEngine.Advertisements;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
@@ -181,6 +176,11 @@ public class RoomSettings : bl_MonoBehaviour
     /// </summary>
     public void LaunchedGame(bool isMaster)
     {
+        // The round's length, reported when it ends, is counted from here.
+        _timer.Launch(
+            Facebook.Unity.Utilities.TotalSeconds(DateTime.UtcNow),
+            Globals.gameConfig.startDelay + Globals.gameConfig.matchTime);
+
         if (isMaster)
         {
             Metrica.RoomMatchStart(PhotonNetwork.playerList.Length);

@@ -1,0 +1,7 @@
+/// <summary>
+/// The backend's requests.
+/// </summary>
+public enum Request
+{
+    gameEnd
+}
