@@ -1,6 +1,5 @@
 using System.Linq;
 using PropHunt;
-using PropHunt.UI;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -1,5 +1,4 @@
 using PropHunt;
-using PropHunt.UI;
 using UnityEngine;
 
 /// <summary>
