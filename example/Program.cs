@@ -33,6 +33,8 @@ public static class Program
         var lobbyStatus = string.Empty;
         var finalText = string.Empty;
         var dead = false;
+        var huntStart = float.MaxValue;
+        controller.currentStage.Where(x => x == GameStageController.StageType.Gameplay).Subscribe(_ => huntStart = Time.time);
         var joined = 0;
         while (Time.time < 400 && SceneManager.GetActiveScene().buildIndex == 1)
         {
@@ -53,9 +55,8 @@ public static class Program
                 finalText = ui.FinalText.text;
                 Console.WriteLine($"[{Time.time,6:F1}s] final text: {finalText}");
             }
-            // Halfway through the hunt a remote prop dies, as its client would report it.
-            var stage = controller.currentStage.Value;
-            if (!dead && stage == GameStageController.StageType.Gameplay && controller.TimeCurrentStage.Value < Globals.gameConfig.matchTime / 2)
+            // A minute into the hunt a remote prop dies, as its client would report it.
+            if (!dead && Time.time >= huntStart + 60)
             {
                 dead = true;
                 var prop = PhotonNetwork.playerList[2];

@@ -106,7 +106,7 @@ public class RoundTests : EngineTest
         Assert.Equal(Stage.Lobby, _controller.currentStage.Value);
         Engine.Run(3, 0.5f);
         Assert.Equal(Stage.Hiding, _controller.currentStage.Value);
-        Assert.InRange(System.DateTime.UtcNow.TotalSeconds() - RoomProperties.GetStageStartRef(PhotonNetwork.room), 0, 5);
+        Assert.InRange(Facebook.Unity.Utilities.TotalSeconds(System.DateTime.UtcNow) - RoomProperties.GetStageStartRef(PhotonNetwork.room), 0, 5);
     }
 
     [Fact]
