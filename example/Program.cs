@@ -26,6 +26,12 @@ public static class Program
         Console.WriteLine("Room created; the local player is master: " + PhotonNetwork.isMasterClient);
 
         var ui = BuildScene();
+        var nextScene = -1;
+        SceneManager.sceneLoaded += (scene, mode) =>
+        {
+            nextScene = scene.buildIndex;
+            Console.WriteLine($"[{Time.time,6:F1}s] next scene: {scene.name} ({scene.buildIndex}), round {RoomProperties.GetRoundNumber(PhotonNetwork.room)}");
+        };
         var controller = GameStageController.Instance;
         controller.currentStage.Subscribe(x => Console.WriteLine($"[{Time.time,6:F1}s] stage: {x}"));
         controller.onGameEnded += () => Console.WriteLine($"[{Time.time,6:F1}s] game ended");
@@ -36,7 +42,7 @@ public static class Program
         var huntStart = float.MaxValue;
         controller.currentStage.Where(x => x == GameStageController.StageType.Gameplay).Subscribe(_ => huntStart = Time.time);
         var joined = 0;
-        while (Time.time < 400 && SceneManager.GetActiveScene().buildIndex == 1)
+        while (Time.time < 400 && nextScene < 0)
         {
             Engine.RunFrame(Frame);
             // Three more players join while the lobby counts down.
@@ -64,7 +70,7 @@ public static class Program
                 prop.SetCustomProperties(new Hashtable { { PlayerProperties.DEATHS, 1 } });
             }
         }
-        Console.WriteLine("Results shown: " + ui.ResultsUI.activeSelf);
+        Console.WriteLine("Rewards: " + ui.RewardsText.text.Replace("\n", ", ") + "; money: " + PlayerInfo.Instance.money);
     }
 
     private static GameUI BuildScene()
@@ -95,6 +101,12 @@ public static class Program
         var controllerObject = new GameObject("GameStageController");
         controllerObject.AddComponent<PhotonView>();
         controllerObject.AddComponent<GameStageController>();
+
+        var room = new GameObject("RoomSettings");
+        room.AddComponent<bl_RoomMenu>();
+        room.AddComponent<PhotonView>();
+        room.AddComponent<Timer>();
+        room.AddComponent<RoomSettings>();
         return ui;
     }
 
