@@ -26,6 +26,12 @@ public static class Program
         Console.WriteLine("Room created; the local player is master: " + PhotonNetwork.isMasterClient);
 
         var ui = BuildScene();
+        var nextScene = -1;
+        SceneManager.sceneLoaded += (scene, mode) =>
+        {
+            nextScene = scene.buildIndex;
+            Console.WriteLine($"[{Time.time,6:F1}s] next scene: {scene.name} ({scene.buildIndex}), round {RoomProperties.GetRoundNumber(PhotonNetwork.room)}");
+        };
         var controller = GameStageController.Instance;
         controller.currentStage.Subscribe(x => Console.WriteLine($"[{Time.time,6:F1}s] stage: {x}"));
         controller.onGameEnded += () => Console.WriteLine($"[{Time.time,6:F1}s] game ended");
@@ -33,8 +39,10 @@ public static class Program
         var lobbyStatus = string.Empty;
         var finalText = string.Empty;
         var dead = false;
+        var huntStart = float.MaxValue;
+        controller.currentStage.Where(x => x == GameStageController.StageType.Gameplay).Subscribe(_ => huntStart = Time.time);
         var joined = 0;
-        while (Time.time < 400 && SceneManager.GetActiveScene().buildIndex == 1)
+        while (Time.time < 400 && nextScene < 0)
         {
             Engine.RunFrame(Frame);
             // Three more players join while the lobby counts down.
@@ -53,9 +61,8 @@ public static class Program
                 finalText = ui.FinalText.text;
                 Console.WriteLine($"[{Time.time,6:F1}s] final text: {finalText}");
             }
-            // Halfway through the hunt a remote prop dies, as its client would report it.
-            var stage = controller.currentStage.Value;
-            if (!dead && stage == GameStageController.StageType.Gameplay && controller.TimeCurrentStage.Value < Globals.gameConfig.matchTime / 2)
+            // A minute into the hunt a remote prop dies, as its client would report it.
+            if (!dead && Time.time >= huntStart + 60)
             {
                 dead = true;
                 var prop = PhotonNetwork.playerList[2];
@@ -63,7 +70,7 @@ public static class Program
                 prop.SetCustomProperties(new Hashtable { { PlayerProperties.DEATHS, 1 } });
             }
         }
-        Console.WriteLine("Results shown: " + ui.ResultsUI.activeSelf);
+        Console.WriteLine("Rewards: " + ui.RewardsText.text.Replace("\n", ", ") + "; money: " + PlayerInfo.Instance.money);
     }
 
     private static GameUI BuildScene()
@@ -94,6 +101,12 @@ public static class Program
         var controllerObject = new GameObject("GameStageController");
         controllerObject.AddComponent<PhotonView>();
         controllerObject.AddComponent<GameStageController>();
+
+        var room = new GameObject("RoomSettings");
+        room.AddComponent<bl_RoomMenu>();
+        room.AddComponent<PhotonView>();
+        room.AddComponent<Timer>();
+        room.AddComponent<RoomSettings>();
         return ui;
     }
 
