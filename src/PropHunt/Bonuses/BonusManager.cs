@@ -53,7 +53,7 @@ namespace PropHunt.Bonuses
         {
             int index = -1;
             // The input index is 1-based: index 1 selects PlayerEquip[0].
-            if(PropHunt.Input.Input.Bonus(out index)) {
+            if(PropHunt.Input.Input.Bonus(ref index)) {
                 BonusBase bonus = PlayerEquip[index - 1];
                 // A bonus that cannot apply shows its error only when one is set.
                 if (bonus.canApply) { bonus.ApplyBonus(); }
