@@ -59,9 +59,13 @@ namespace UnityEngine
         public ShapeModule shape => new ShapeModule(this);
 
         /// <summary>
-        /// Seconds of one cycle.
+        /// Seconds of one cycle (set in Unity through its main module).
         /// </summary>
-        public float duration => _duration;
+        public float duration
+        {
+            get { return _duration; }
+            set { _duration = value; }
+        }
 
         /// <summary>
         /// Plays once the copy of a prefab or scene object holding it is made.
