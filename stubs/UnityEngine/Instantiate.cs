@@ -49,8 +49,7 @@ namespace UnityEngine
 
             // The copy is built inactive, so that Awake and OnEnable come once it is whole.
             var map = new Dictionary<Object, Object>();
-            var root = CopyObject(source.transform, null, map);
-            root.name = source.name + "(Clone)";
+            var root = CopyObject(source.transform, null, source.name + "(Clone)", map);
             foreach (var pair in map.ToArray())
             {
                 if (pair.Key is Component from)
@@ -77,9 +76,9 @@ namespace UnityEngine
             return original is GameObject ? (T)(Object)root : (T)map[original];
         }
 
-        private static GameObject CopyObject(Transform from, Transform parent, Dictionary<Object, Object> map)
+        private static GameObject CopyObject(Transform from, Transform parent, string name, Dictionary<Object, Object> map)
         {
-            var go = new GameObject(from.gameObject.name);
+            var go = new GameObject(name);
             go.SetActive(false);
             map[from.gameObject] = go;
             if (from.GetType() != typeof(Transform))
@@ -102,7 +101,7 @@ namespace UnityEngine
             }
             foreach (var child in from.children.ToArray())
             {
-                CopyObject(child, go.transform, map);
+                CopyObject(child, go.transform, child.gameObject.name, map);
             }
             if (parent != null)
             {
