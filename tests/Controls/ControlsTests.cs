@@ -142,6 +142,7 @@ public class ControlsTests : EngineTest
     FP_Button[] MakeBonusesButton()
     {
         var main = new GameObject("bonuses");
+        var button = main.AddComponent<FP_Button>();
         var bonuses = new FP_Button[2];
         for (int i = 0; i < 2; i++)
         {
@@ -155,7 +156,6 @@ public class ControlsTests : EngineTest
             go.SetActive(false);
             Build<ButtonSpawner>(main, "_sourceType", ButtonSpawnerSourceType.button, "_button", bonuses[i]);
         }
-        var button = main.AddComponent<FP_Button>();
         button.iconImg = main.AddComponent<Image>();
         main.AddComponent<CanvasGroup>();
         Build<BonusPriceUI>(main, "_priceTxt", main.AddComponent<Text>());
