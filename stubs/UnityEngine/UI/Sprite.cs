@@ -2,7 +2,7 @@
 // one with new Sprite()).
 namespace UnityEngine
 {
-    public sealed class Sprite : Object
+    public partial class Sprite : Object
     {
     }
 }
