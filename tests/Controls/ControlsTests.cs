@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using PropHunt.Input.UI;
 using PropHunt.UI.Dialogs;
@@ -240,13 +241,8 @@ public class ControlsTests : EngineTest
     public void DetectorAimsAtTheNearestPropAheadThatPassesTheFilters()
     {
         var detector = Make<Detector>();
-        var props = new PropController[4];
-        var at = new[] { new Vector3(0, 0, -1), new Vector3(3, 0, 2), new Vector3(0, 0, 3), new Vector3(0, 0.5f, 6) };
-        for (int i = 0; i < 4; i++)
-        {
-            props[i] = Make<PropController>();
-            props[i].transform.position = at[i];
-        }
+        var props = new[] { new Vector3(0, 0, -1), new Vector3(3, 0, 2), new Vector3(0, 0, 3), new Vector3(0, 0.5f, 6) }
+            .Select(x => { var p = Make<PropController>(); p.transform.position = x; return p; }).ToArray();
         detector.SetUp(typeof(PropController), null, null, new Func<Component, bool>[] { x => x != props[2] });
 
         Assert.Same(props[3], detector.AimedProp);
@@ -257,9 +253,10 @@ public class ControlsTests : EngineTest
     {
         Func<string, GameObject> ui = n => new GameObject(n, typeof(RectTransform));
         var buttons = new[] { ui("ok").AddComponent<Button>(), ui("cancel").AddComponent<Button>(), ui("close").AddComponent<Button>() };
+        var text = ui("text").AddComponent<Text>();
         var parking = ui("parking").transform;
         var right = ui("right").transform;
-        var dialog = Build<Dialog>(ui("dialog"), "_text", ui("text").AddComponent<Text>(), "_okButton", buttons[0], "_cancelButton", buttons[1],
+        var dialog = Build<Dialog>(ui("dialog"), "_text", text, "_okButton", buttons[0], "_cancelButton", buttons[1],
             "_closeButton", buttons[2], "_defaultBtnContainer", parking, "_rightPlace", right, "_leftPlace", ui("left").transform, "_centerPlace", ui("center").transform);
         var rt = (RectTransform)buttons[0].transform;
         rt.offsetMin = new Vector2(-40, -10);
@@ -268,6 +265,7 @@ public class ControlsTests : EngineTest
         dialog.SetText("Quit?");
         dialog.SetButton(DialogButtonType.ok, DialogButtonPlace.right, () => clicks++);
         Send(buttons[0], ExecuteEvents.pointerClickHandler);
+        Assert.Equal("Quit?", text.text);
         Assert.Equal(1, clicks);
         Assert.Same(right, rt.parent);
         Assert.Equal(new Vector2(1, 0), rt.anchorMin);
