@@ -1,6 +1,5 @@
-// Stand-in for Photon PUN 1's IPunObservable, PhotonStream (a plain queue of values) and
-// PhotonHandler (whose Update here has nothing to dispatch).
-using System.Collections.Generic;
+// Stand-in for Photon PUN 1's IPunObservable, PhotonStream and PhotonHandler (whose Update here
+// has nothing to dispatch).
 using UnityEngine;
 
 public interface IPunObservable
@@ -8,61 +7,12 @@ public interface IPunObservable
     void OnPhotonSerializeView(PhotonStream stream, PhotonMessageInfo info);
 }
 
+/// <summary>
+/// The stream an observed component writes to or reads from; the game's own observer sends
+/// nothing, so it holds nothing here.
+/// </summary>
 public partial class PhotonStream
 {
-    private readonly bool write;
-    private readonly Queue<object> data;
-
-    public PhotonStream(bool write, object[] incomingData)
-    {
-        this.write = write;
-        data = incomingData == null ? new Queue<object>() : new Queue<object>(incomingData);
-    }
-
-    public bool isWriting
-    {
-        get { return write; }
-    }
-
-    public bool isReading
-    {
-        get { return !write; }
-    }
-
-    public int Count
-    {
-        get { return data.Count; }
-    }
-
-    public void SendNext(object obj)
-    {
-        if (!write)
-        {
-            Debug.LogError("SendNext() only works on a writing stream.");
-            return;
-        }
-        data.Enqueue(obj);
-    }
-
-    public object ReceiveNext()
-    {
-        if (write)
-        {
-            Debug.LogError("ReceiveNext() only works on a reading stream.");
-            return null;
-        }
-        return data.Count == 0 ? null : data.Dequeue();
-    }
-
-    public object PeekNext()
-    {
-        return data.Count == 0 ? null : data.Peek();
-    }
-
-    public object[] ToArray()
-    {
-        return data.ToArray();
-    }
 }
 
 public partial class PhotonHandler : MonoBehaviour
