@@ -36,6 +36,95 @@ public class GunsTests : EngineTest
         return animator;
     }
 
+    private class Loader : GunAnimations.Delegate
+    {
+        public int bullets;
+        public bool finished;
+
+        public void AddBullet(int amount) => bullets += amount;
+
+        public void FinishReload() => finished = true;
+    }
+
+    // A gun held by the local player, its bone under `bones` until it is enabled.
+    private static GunAnimations Gun(out Animator animator, out Transform bone, out Transform bones, out Transform arms)
+    {
+        Make<PropHunt.Input.Input>();
+        var player = Make<bl_FirstPersonController>("player");
+        var go = new GameObject("gun");
+        go.transform.SetParent(player.transform);
+        go.SetActive(false);
+        animator = go.AddComponent<Animator>();
+        var gun = go.AddComponent<GunAnimations>();
+        gun.AnimController = new RuntimeAnimatorController();
+        bones = new GameObject("bones").transform;
+        arms = new GameObject("arms").transform;
+        bone = new GameObject("bone").transform;
+        bone.SetParent(bones);
+        var flags = BindingFlags.Instance | BindingFlags.NonPublic;
+        gun.GetType().GetField("_animator", flags).SetValue(gun, animator);
+        gun.GetType().GetField("_bonesRoot", flags).SetValue(gun, bones);
+        gun.GetType().GetField("_bonesParent", flags).SetValue(gun, arms);
+        go.SetActive(true);
+        return gun;
+    }
+
+    [Fact]
+    public void GunAnimations_FollowRunningAndDriveTheAnimator()
+    {
+        var gun = Gun(out var animator, out var bone, out var bones, out var arms);
+        Assert.Same(arms, bone.parent);
+        Assert.Same(gun.AnimController, animator.runtimeAnimatorController);
+
+        UnityEngine.Input.SetButton("Run", true);
+        Engine.RunFrame();
+        Assert.Equal(1, animator.GetFloat("Run"));
+        UnityEngine.Input.SetButton("Run", false);
+        Engine.RunFrame();
+        Assert.Equal(0, animator.GetFloat("Run"));
+
+        gun.Fire();
+        Assert.True(animator.GetBool("Shoot"));
+        animator.ResetTrigger("Shoot");
+        gun.AimFire();
+        Assert.True(animator.GetBool("Shoot"));
+        gun.DrawWeapon();
+        Assert.True(animator.GetBool("Draw"));
+        gun.HideWeapon();
+        Assert.True(animator.GetBool("Hide"));
+        gun.reloadAnimTime = 2;
+        gun.Reload(0.5f);
+        Assert.Equal(4, animator.GetFloat("ReloadSpeed_f"));
+        Assert.True(animator.GetBool("Reload"));
+        gun.SetAim(true);
+        Assert.True(animator.GetBool("isAiming"));
+
+        gun.gameObject.SetActive(false);
+        Assert.Same(bones, bone.parent);
+    }
+
+    [Fact]
+    public void GunAnimations_ShotgunReloadAddsAShellPerInsertAndFinishesAfterClose()
+    {
+        var gun = Gun(out var animator, out _, out _, out _);
+        gun.reloadOpenTime = 0.5f;
+        gun.reloadInsertTime = 0.4f;
+        gun.reloadCloseTime = 0.5f;
+        var loader = new Loader();
+        // A full magazine of 6 takes 3.4 s of animation: in 1.7 s it plays at twice the speed,
+        // opening in 0.25 s, inserting in 0.2 s each and closing in 0.25 s.
+        gun.ShotgunReload(loader, 1.7f, 2, 6);
+        Assert.Equal(2, animator.GetFloat("ReloadSpeed_f"), 3);
+        Assert.Equal(2, animator.GetInteger("ReloadAmount_i"));
+        Engine.Run(0.5f);
+        Assert.Equal(1, loader.bullets);
+        Engine.Run(0.2f);
+        Assert.Equal(2, loader.bullets);
+        Assert.False(loader.finished);
+        Engine.Run(0.22f);
+        Assert.True(loader.finished);
+    }
+
     [Fact]
     public void GunSounds_TakeFireDryFireAndStretchedReload()
     {
