@@ -153,10 +153,6 @@ public static partial class PhotonNetwork
             case EventCaching.RemoveFromRoomCache:
                 cache.RemoveAll(x => x.Code == eventCode);
                 break;
-            case EventCaching.RemoveFromRoomCacheForActorsLeft:
-                cache.RemoveAll(x => x.CachingOption == EventCaching.AddToRoomCache
-                                     && !currentRoom.players.Any(p => p.ID == x.SenderId));
-                break;
         }
         return true;
     }
@@ -274,15 +270,7 @@ public partial class RaiseEventOptions
 public enum EventCaching : byte
 {
     DoNotCache = 0,
-    MergeCache = 1,
-    ReplaceCache = 2,
-    RemoveCache = 3,
     AddToRoomCache = 4,
     AddToRoomCacheGlobal = 5,
-    RemoveFromRoomCache = 6,
-    RemoveFromRoomCacheForActorsLeft = 7,
-    SliceIncreaseIndex = 10,
-    SliceSetIndex = 11,
-    SlicePurgeIndex = 12,
-    SlicePurgeUpToIndex = 13,
+    RemoveFromRoomCache = 6
 }

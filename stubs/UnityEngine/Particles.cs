@@ -5,13 +5,8 @@ namespace UnityEngine
 {
     public enum ParticleSystemShapeType
     {
-        Sphere = 0,
-        Hemisphere = 2,
         Cone = 4,
-        Box = 5,
-        Mesh = 6,
-        MeshRenderer = 13,
-        SkinnedMeshRenderer = 14
+        MeshRenderer = 13
     }
 
     public partial class Renderer : Component
