@@ -251,31 +251,36 @@ public class ControlsTests : EngineTest
     [Fact]
     public void DialogPlacesItsButtonsAndHides()
     {
-        Func<string, GameObject> ui = n => new GameObject(n, typeof(RectTransform));
-        var buttons = new[] { ui("ok").AddComponent<Button>(), ui("cancel").AddComponent<Button>(), ui("close").AddComponent<Button>() };
-        var text = ui("text").AddComponent<Text>();
-        var parking = ui("parking").transform;
-        var right = ui("right").transform;
-        var dialog = Build<Dialog>(ui("dialog"), "_text", text, "_okButton", buttons[0], "_cancelButton", buttons[1],
-            "_closeButton", buttons[2], "_defaultBtnContainer", parking, "_rightPlace", right, "_leftPlace", ui("left").transform, "_centerPlace", ui("center").transform);
-        var rt = (RectTransform)buttons[0].transform;
-        rt.offsetMin = new Vector2(-40, -10);
-        var clicks = 0;
+        var root = new GameObject("dialog", typeof(RectTransform));
+        Func<string, Transform> ui = n => { var t = new GameObject(n, typeof(RectTransform)).transform; t.SetParent(root.transform); return t; };
+        var fields = new object[] { "_text", ui("text").gameObject.AddComponent<Text>(), "_okButton", ui("ok").gameObject.AddComponent<Button>(),
+            "_cancelButton", ui("cancel").gameObject.AddComponent<Button>(), "_closeButton", ui("close").gameObject.AddComponent<Button>(),
+            "_defaultBtnContainer", ui("parking"), "_rightPlace", ui("right"), "_leftPlace", ui("left"), "_centerPlace", ui("center") };
+        ((RectTransform)((Button)fields[3]).transform).offsetMin = new Vector2(-40, -10);
+        var prefab = Build<Dialog>(Engine.MakePrefab(root), fields);
+        var canvas = new GameObject("canvas").transform;
+        var dialogs = new[] { UnityEngine.Object.Instantiate(prefab, canvas), UnityEngine.Object.Instantiate(prefab, canvas) };
+        var buttons = dialogs.Select(x => x.GetComponentsInChildren<Button>()).ToArray();
+        var rt = (RectTransform)buttons[0][0].transform;
+        var clicks = new System.Collections.Generic.List<string>();
 
-        dialog.SetText("Quit?");
-        dialog.SetButton(DialogButtonType.ok, DialogButtonPlace.right, () => clicks++);
-        Send(buttons[0], ExecuteEvents.pointerClickHandler);
-        Assert.Equal("Quit?", text.text);
-        Assert.Equal(1, clicks);
-        Assert.Same(right, rt.parent);
+        dialogs[0].SetText("Quit?");
+        dialogs[0].SetButton(DialogButtonType.ok, DialogButtonPlace.right, () => clicks.Add("A"));
+        dialogs[1].SetButton(DialogButtonType.ok, DialogButtonPlace.right, () => clicks.Add("B"));
+        Send(buttons[1][0], ExecuteEvents.pointerClickHandler);
+        Send(buttons[0][0], ExecuteEvents.pointerClickHandler);
+        Assert.Equal(new[] { "B", "A" }, clicks);
+        Assert.Equal("Quit?", dialogs[0].GetComponentInChildren<Text>().text);
+        Assert.Equal("right", rt.parent.name);
+        Assert.Same(dialogs[0].transform, rt.parent.parent);
         Assert.Equal(new Vector2(1, 0), rt.anchorMin);
         Assert.Equal(new Vector2(1, 1), rt.anchorMax);
         Assert.Equal(new Vector2(-40, 0), rt.offsetMin);
-        dialog.ResetButtons();
-        Assert.All(buttons, x => Assert.True(x.transform.parent == parking && !x.gameObject.activeSelf));
-        dialog.Hide();
-        Assert.False(dialog.gameObject.activeSelf);
+        dialogs[0].ResetButtons();
+        Assert.All(buttons[0], x => Assert.True(x.transform.parent.name == "parking" && !x.gameObject.activeSelf));
+        dialogs[0].Hide();
+        Assert.False(dialogs[0].gameObject.activeSelf);
         Engine.RunFrame();
-        Assert.True(dialog == null);
+        Assert.True(dialogs[0] == null);
     }
 }

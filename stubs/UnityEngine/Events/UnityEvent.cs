@@ -1,9 +1,11 @@
 // Stand-in for Unity's UnityEngine.Events.UnityEvent: a list of listeners that Invoke calls in
 // the order they were added (the UnityAction delegates are in Scenes.cs).
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
+    [Serializable]
     public class UnityEvent
     {
         private readonly List<UnityAction> _listeners = new List<UnityAction>();
@@ -22,6 +24,7 @@ namespace UnityEngine.Events
         }
     }
 
+    [Serializable]
     public class UnityEvent<T0>
     {
         private readonly List<UnityAction<T0>> _listeners = new List<UnityAction<T0>>();

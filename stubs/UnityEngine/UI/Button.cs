@@ -1,4 +1,5 @@
 // Stand-in for Unity's UnityEngine.UI.Button: a pointer click on it raises onClick.
+using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -6,6 +7,7 @@ namespace UnityEngine.UI
 {
     public class Button : MonoBehaviour, IPointerClickHandler
     {
+        [Serializable]
         public class ButtonClickedEvent : UnityEvent
         {
         }
