@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.EventSystems.EventTrigger: calls the callbacks of its entries
 // whose event type matches the pointer event it receives.
+using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
 
@@ -13,10 +14,12 @@ namespace UnityEngine.EventSystems
 
     public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
     {
+        [Serializable]
         public class TriggerEvent : UnityEvent<BaseEventData>
         {
         }
 
+        [Serializable]
         public class Entry
         {
             public EventTriggerType eventID = EventTriggerType.PointerDown;
