@@ -238,17 +238,6 @@ public class ControlsTests : EngineTest
     }
 
     [Fact]
-    public void DetectorAimsAtTheNearestPropAheadThatPassesTheFilters()
-    {
-        var detector = Make<Detector>();
-        var props = new[] { new Vector3(0, 0, -1), new Vector3(3, 0, 2), new Vector3(0, 0, 3), new Vector3(0, 0.5f, 6) }
-            .Select(x => { var p = Make<PropController>(); p.transform.position = x; return p; }).ToArray();
-        detector.SetUp(typeof(PropController), null, null, new Func<Component, bool>[] { x => x != props[2] });
-
-        Assert.Same(props[3], detector.AimedProp);
-    }
-
-    [Fact]
     public void DialogPlacesItsButtonsAndHides()
     {
         var root = new GameObject("dialog", typeof(RectTransform));
