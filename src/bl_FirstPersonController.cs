@@ -3,12 +3,11 @@ using UnityEngine;
 public enum PlayerState
 {
     Idle,
-    Walking,
     Running
 }
 
 /// <summary>
-/// The local player's first-person body: its state follows the player's input.
+/// The local player's first-person body: Running while the player holds run, Idle otherwise.
 /// </summary>
 public class bl_FirstPersonController : MonoBehaviour
 {
@@ -16,18 +15,6 @@ public class bl_FirstPersonController : MonoBehaviour
 
     private void Update()
     {
-        // Holding run runs; otherwise any move input walks.
-        if (PropHunt.Input.Input.Run())
-        {
-            State = PlayerState.Running;
-        }
-        else if (PropHunt.Input.Input.MoveInput() != Vector3.zero)
-        {
-            State = PlayerState.Walking;
-        }
-        else
-        {
-            State = PlayerState.Idle;
-        }
+        State = PropHunt.Input.Input.Run() ? PlayerState.Running : PlayerState.Idle;
     }
 }
