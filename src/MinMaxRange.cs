@@ -20,17 +20,13 @@ public class MinMaxRange
 }
 
 /// <summary>
-/// The limits a MinMaxRange field may be set within.
+/// Marks a MinMaxRange field with the limits it may be set within in the inspector; nothing
+/// reads them here.
 /// </summary>
 [AttributeUsage(AttributeTargets.Field)]
 public class MinMaxRangeAttribute : PropertyAttribute
 {
-    public readonly float minLimit;
-    public readonly float maxLimit;
-
     public MinMaxRangeAttribute(float minLimit, float maxLimit)
     {
-        this.minLimit = minLimit;
-        this.maxLimit = maxLimit;
     }
 }
