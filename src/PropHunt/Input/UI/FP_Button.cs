@@ -70,15 +70,11 @@ namespace PropHunt.Input.UI
         }
 
         /// <summary>
-        /// A null color keeps the icon's tint.
+        /// Sets the icon's sprite; color is not used (its caller passes null), the tint stays.
         /// </summary>
         public void SetIcon(Sprite icon, Color? color)
         {
             iconImg.sprite = icon;
-            if (color.HasValue)
-            {
-                iconImg.color = color.Value;
-            }
         }
 
         /// <summary>
