@@ -1,6 +1,6 @@
 namespace PropHunt.GameStages
 {
-    public class StartGameStage : GameStage
-    {
-    }
+  public class StartGameStage : GameStage
+  {
+  }
 }
