@@ -25,8 +25,7 @@ namespace PropHunt.Bonuses
         /// </summary>
         public string applyError => canApply ? null : NOT_ENOUGH_MONEY;
 
-        public void ApplyBonus()
-        {
+        public void ApplyBonus() {
             PlayerInfo.Instance.money -= bonusCost;
             PhotonView.Get(GetComponentInParent<BonusManager>()).RPC("_ApplyBonus", PhotonTargets.All, bonusId, new Dictionary<string, string>());
         }

@@ -11,13 +11,10 @@ namespace PropHunt.Bonuses
     {
         public int effectId;
 
-        public override void ApplyRemote(Dictionary<string, string> parameters)
-        {
-            foreach (EffectsManager effects in FindObjectsOfType<EffectsManager>())
-            {
+        public override void ApplyRemote(Dictionary<string, string> parameters) {
+            foreach(EffectsManager effects in FindObjectsOfType<EffectsManager>()) {
                 PhotonPlayer owner = effects.photonView != null ? effects.photonView.owner : null;
-                if (owner != null && PlayerProperties.GetPlayerTeam(owner) == Team.Delta)
-                {
+                if(owner != null && PlayerProperties.GetPlayerTeam(owner) == Team.Delta) {
                     // Every client runs this, so the effect is applied here only.
                     effects.SendMessage("_ApplyEffect", effectId);
                 }
