@@ -126,29 +126,21 @@ public class BonusTests : EngineTest
     }
 
     [Fact]
-    public void ApplyEffectAddsPrefabsEffectForFiveSeconds()
-    {
-        var player = Spawn(_players[0], Team.Delta);
-        player.GetComponent<PhotonView>().RPC("_ApplyEffect", PhotonTargets.All, 7);
-        Assert.NotNull(player.GetComponent<VisualEffect>());
-        Assert.NotNull(player.GetComponent<AudioEffect>());
-        Engine.Run(4.9f);
-        Assert.NotNull(player.GetComponent<FreezeEffect>());
-        Engine.Run(0.2f);
-        Assert.Null(player.GetComponent<FreezeEffect>());
-    }
-
-    [Fact]
     public void EffectSpawnsOnMeshesLoopsSoundThenFadesAndRemovesBoth()
     {
         var player = Spawn(_players[0], Team.Delta);
         var body = player.GetComponentInChildren<MeshRenderer>();
         player.GetComponent<PhotonView>().RPC("_ApplyEffect", PhotonTargets.All, 7);
+        Assert.NotNull(player.GetComponent<VisualEffect>());
+        Assert.NotNull(player.GetComponent<AudioEffect>());
         var ice = body.GetComponentInChildren<ParticleSystem>();
         Assert.Same(body, ice.shape.meshRenderer);
         var sound = Object.FindObjectOfType<AudioSource>();
         Assert.True(sound.isPlaying && sound.loop && sound.transform.parent == null);
-        Engine.Run(5.1f);
+        Engine.Run(4.9f);
+        Assert.NotNull(player.GetComponent<FreezeEffect>());
+        Engine.Run(0.2f);
+        Assert.Null(player.GetComponent<FreezeEffect>());
         Assert.True(ice.isPlaying && !ice.loop);
         Assert.InRange(sound.volume, 0.01f, 0.99f);
         Engine.Run(0.5f);
