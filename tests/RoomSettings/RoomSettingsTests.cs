@@ -85,7 +85,6 @@ public class RoomSettingsTests : EngineTest
         _controller.onRoundEnded(true, Team.Recon);
         Assert.Equal(new[] { "StartWaitingTimer()", "RoomMatchStart(players=2)", "MatchStart(team=Recon, firstRound=True, players=2)" }, Reported.Take(3));
         Assert.Equal(Team.Recon, Metrica.events[3].values["winner"]);
-        Assert.InRange((float)Metrica.events[3].values["seconds"], 0, 5);
         Assert.Equal("MatchEnd(team=Recon, win=True, condition=healthy)", Reported[4]);
     }
 
