@@ -56,8 +56,6 @@ namespace UnityEngine
 
         public Collider collider { get; }
 
-        public GameObject gameObject => collider.gameObject;
-
         public Transform transform => collider.transform;
     }
 
