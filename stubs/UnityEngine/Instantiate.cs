@@ -78,13 +78,9 @@ namespace UnityEngine
 
         private static GameObject CopyObject(Transform from, Transform parent, string name, Dictionary<Object, Object> map)
         {
-            var go = new GameObject(name);
+            var go = new GameObject(name, from.GetType());
             go.SetActive(false);
             map[from.gameObject] = go;
-            if (from.GetType() != typeof(Transform))
-            {
-                go.AddComponent(from.GetType());
-            }
             map[from] = go.transform;
             go.transform.SetParent(parent, false);
             go.transform.localPosition = from.localPosition;

@@ -110,22 +110,19 @@ namespace UnityEngine
         {
         }
 
+        /// <summary>
+        /// Of the component types only a Transform type is used: the object's transform is of that
+        /// type (RectTransform for UI), else a Transform.
+        /// </summary>
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
             sceneData = SceneManager.activeScene;
             Engine.objects.Add(this);
-            var transformType = components.FirstOrDefault(typeof(Transform).IsAssignableFrom) ?? typeof(Transform);
-            transform = (Transform)Attach(transformType);
-            foreach (var type in components.Where(x => x != transformType))
-            {
-                AddComponent(type);
-            }
+            transform = (Transform)Attach(components.FirstOrDefault(typeof(Transform).IsAssignableFrom) ?? typeof(Transform));
         }
 
-        public Transform transform { get; private set; }
-
-        public GameObject gameObject => this;
+        public Transform transform { get; }
 
         public Scene scene => new Scene(transform.root.gameObject.sceneData);
 
@@ -154,15 +151,6 @@ namespace UnityEngine
 
         public Component AddComponent(Type componentType)
         {
-            if (typeof(Transform).IsAssignableFrom(componentType))
-            {
-                var old = transform;
-                var replaced = (Transform)Attach(componentType);
-                replaced.TakeOver(old);
-                components.Remove(old);
-                transform = replaced;
-                return replaced;
-            }
             var component = Attach(componentType);
             if (component is MonoBehaviour b)
             {

@@ -115,24 +115,5 @@ namespace UnityEngine
                 }
             }
         }
-
-        /// <summary>
-        /// A replacing transform (RectTransform) takes the old one's place in the hierarchy.
-        /// </summary>
-        internal void TakeOver(Transform old)
-        {
-            localPosition = old.localPosition;
-            localRotation = old.localRotation;
-            _parent = old._parent;
-            if (_parent != null)
-            {
-                _parent.children[_parent.children.IndexOf(old)] = this;
-            }
-            foreach (var child in old.children)
-            {
-                child._parent = this;
-                children.Add(child);
-            }
-        }
     }
 }
