@@ -30,22 +30,9 @@ namespace UnityEngine
             return Clone(original, null, true, position, rotation);
         }
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return Clone(original, parent, true, position, rotation);
-        }
-
         private static T Clone<T>(T original, Transform parent, bool placed, Vector3 position, Quaternion rotation) where T : Object
         {
-            if (!original)
-            {
-                throw new ArgumentException("The Object you want to instantiate is null.");
-            }
-            var source = original as GameObject ?? (original as Component)?.gameObject;
-            if (source == null)
-            {
-                throw new ArgumentException("Only GameObjects and components can be instantiated here.");
-            }
+            var source = original as GameObject ?? (original as Component).gameObject;
 
             // The copy is built inactive, so that Awake and OnEnable come once it is whole.
             var map = new Dictionary<Object, Object>();

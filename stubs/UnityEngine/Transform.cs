@@ -1,12 +1,10 @@
 // Stand-in for Unity's UnityEngine.Transform: the hierarchy, and positions and rotations
 // (no scale) relative to the parent.
-using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
-    public partial class Transform : Component, IEnumerable
+    public partial class Transform : Component
     {
         internal readonly List<Transform> children = new List<Transform>();
         private Transform _parent;
@@ -17,11 +15,7 @@ namespace UnityEngine
 
         public Vector3 localScale { get; set; } = Vector3.one;
 
-        public Transform parent
-        {
-            get { return _parent; }
-            set { SetParent(value); }
-        }
+        public Transform parent => _parent;
 
         public Transform root => _parent == null ? this : _parent.root;
 
@@ -40,10 +34,6 @@ namespace UnityEngine
         }
 
         public Vector3 forward => rotation * Vector3.forward;
-
-        public Vector3 right => rotation * Vector3.right;
-
-        public Vector3 up => rotation * Vector3.up;
 
         public Transform GetChild(int index)
         {
@@ -92,16 +82,6 @@ namespace UnityEngine
                 }
             }
             return false;
-        }
-
-        public Transform Find(string n)
-        {
-            return children.FirstOrDefault(x => x.name == n);
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return children.ToList().GetEnumerator();
         }
 
         internal IEnumerable<Transform> SelfAndDescendants()
