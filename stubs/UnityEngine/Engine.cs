@@ -228,7 +228,7 @@ namespace UnityEngine
                 {
                     Send(b, "OnDisable");
                 }
-                StopCoroutines(b, null);
+                StopCoroutines(b);
                 CancelInvokes(b, null);
                 if (b.awoken)
                 {
@@ -258,7 +258,7 @@ namespace UnityEngine
                     else if (b.enabled && b.awoken)
                     {
                         Send(b, "OnDisable");
-                        StopCoroutines(b, null);
+                        StopCoroutines(b);
                     }
                 }
             }
@@ -281,9 +281,9 @@ namespace UnityEngine
             }
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> which)
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
-            foreach (var c in coroutines.Where(x => x.owner == owner && (which == null || which(x))).ToArray())
+            foreach (var c in coroutines.Where(x => x.owner == owner).ToArray())
             {
                 c.Finish();
             }
@@ -299,11 +299,6 @@ namespace UnityEngine
             invokes.RemoveAll(x => x.owner == owner && (method == null || x.method == method));
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return invokes.Any(x => x.owner == owner && (method == null || x.method == method));
-        }
-
         private class Invocation
         {
             public MonoBehaviour owner;
@@ -313,23 +308,11 @@ namespace UnityEngine
 
             public void Step()
             {
-                if (owner == null)
-                {
-                    invokes.Remove(this);
-                    return;
-                }
                 if (Time.time + 1e-5f < time)
                 {
                     return;
                 }
-                if (rate > 0)
-                {
-                    time += rate;
-                }
-                else
-                {
-                    invokes.Remove(this);
-                }
+                time += rate;
                 Send(owner, method);
             }
         }

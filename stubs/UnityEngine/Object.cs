@@ -64,11 +64,6 @@ namespace UnityEngine
             }
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            Engine.DestroyNow(obj);
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target as GameObject ?? (target as Component)?.gameObject;
@@ -171,12 +166,7 @@ namespace UnityEngine
 
         public T GetComponent<T>()
         {
-            return (T)(object)GetComponent(typeof(T));
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return components.FirstOrDefault(x => !x.destroyed && type.IsInstanceOfType(x));
+            return GetComponents<T>().FirstOrDefault();
         }
 
         public T[] GetComponents<T>()
@@ -201,10 +191,10 @@ namespace UnityEngine
         {
             for (var t = transform; t != null; t = t.parent)
             {
-                var found = t.gameObject.GetComponent(typeof(T));
+                var found = t.gameObject.GetComponent<T>();
                 if (found != null)
                 {
-                    return (T)(object)found;
+                    return found;
                 }
             }
             return default(T);
@@ -232,11 +222,7 @@ namespace UnityEngine
 
         public Transform transform => gameObject.transform;
 
-        public string tag { get; set; }
-
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
 
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
 
@@ -291,19 +277,9 @@ namespace UnityEngine
             routine?.Finish();
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            Engine.StopCoroutines(this, x => x.routine == routine);
-        }
-
         public void StopAllCoroutines()
         {
-            Engine.StopCoroutines(this, null);
-        }
-
-        public void Invoke(string methodName, float time)
-        {
-            Engine.AddInvoke(this, methodName, time, 0);
+            Engine.StopCoroutines(this);
         }
 
         public void InvokeRepeating(string methodName, float time, float repeatRate)
@@ -311,24 +287,9 @@ namespace UnityEngine
             Engine.AddInvoke(this, methodName, time, repeatRate);
         }
 
-        public void CancelInvoke()
-        {
-            Engine.CancelInvokes(this, null);
-        }
-
         public void CancelInvoke(string methodName)
         {
             Engine.CancelInvokes(this, methodName);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return Engine.IsInvoking(this, methodName);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 
