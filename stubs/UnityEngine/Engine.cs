@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine's player loop: not Unity API. The host and the tests drive
 // frames with RunFrame and start each test from a clean engine with Reset.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -37,11 +36,7 @@ namespace UnityEngine
                 if (b.isActiveAndEnabled && !b.started)
                 {
                     b.started = true;
-                    var result = Send(b, "Start");
-                    if (result is IEnumerator routine)
-                    {
-                        b.StartCoroutine(routine);
-                    }
+                    Send(b, "Start");
                 }
             }
             Broadcast("FixedUpdate");
@@ -159,9 +154,10 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Calls a message on a component; like Unity, an exception is logged and the loop goes on.
+        /// Calls a message on a component, if it has it; with one argument, a method without
+        /// parameters of that name takes it too.
         /// </summary>
-        internal static object Send(Component target, string message, params object[] args)
+        internal static void Send(Component target, string message, params object[] args)
         {
             var method = FindMethod(target.GetType(), message, args.Length);
             if (method == null)
@@ -173,18 +169,10 @@ namespace UnityEngine
                 }
                 if (method == null)
                 {
-                    return null;
+                    return;
                 }
             }
-            try
-            {
-                return method.Invoke(target, args);
-            }
-            catch (TargetInvocationException e)
-            {
-                Debug.LogException(e.InnerException);
-                return null;
-            }
+            method.Invoke(target, args);
         }
 
         internal static void QueueDestroy(Object obj, float delay)

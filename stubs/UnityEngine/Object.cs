@@ -308,72 +308,41 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// A running coroutine: nested enumerators run inside it, yield null waits a frame.
+    /// A running coroutine: yield null waits a frame, WaitForSeconds its seconds.
     /// </summary>
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
-        internal readonly IEnumerator routine;
-        private readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
+        private readonly IEnumerator _routine;
         private float _waitUntil;
-        private Coroutine _waitFor;
-        internal bool done;
+        private bool _done;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            this.routine = routine;
-            _stack.Push(routine);
+            _routine = routine;
         }
 
         internal void Finish()
         {
-            done = true;
+            _done = true;
             Engine.coroutines.Remove(this);
         }
 
         internal void Step()
         {
-            if (done || (_waitFor != null && !_waitFor.done) || Time.time + 1e-5f < _waitUntil)
+            if (_done || Time.time + 1e-5f < _waitUntil)
             {
                 return;
             }
-            _waitFor = null;
-            while (_stack.Count > 0 && !done)
+            if (!_routine.MoveNext())
             {
-                var top = _stack.Peek();
-                bool moved;
-                try
-                {
-                    moved = top.MoveNext();
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                    Finish();
-                    return;
-                }
-                if (!moved)
-                {
-                    _stack.Pop();
-                    continue;
-                }
-                switch (top.Current)
-                {
-                    case IEnumerator nested:
-                        _stack.Push(nested);
-                        continue;
-                    case WaitForSeconds wait:
-                        _waitUntil = Time.time + wait.seconds;
-                        return;
-                    case Coroutine other:
-                        _waitFor = other;
-                        return;
-                    default:
-                        return;
-                }
+                Finish();
             }
-            Finish();
+            else if (_routine.Current is WaitForSeconds wait)
+            {
+                _waitUntil = Time.time + wait.seconds;
+            }
         }
     }
 
