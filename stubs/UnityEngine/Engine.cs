@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine's player loop: not Unity API. The host and the tests drive
 // frames with RunFrame and start each test from a clean engine with Reset.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -37,11 +36,7 @@ namespace UnityEngine
                 if (b.isActiveAndEnabled && !b.started)
                 {
                     b.started = true;
-                    var result = Send(b, "Start");
-                    if (result is IEnumerator routine)
-                    {
-                        b.StartCoroutine(routine);
-                    }
+                    Send(b, "Start");
                 }
             }
             Broadcast("FixedUpdate");
@@ -159,9 +154,10 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Calls a message on a component; like Unity, an exception is logged and the loop goes on.
+        /// Calls a message on a component, if it has it; with one argument, a method without
+        /// parameters of that name takes it too.
         /// </summary>
-        internal static object Send(Component target, string message, params object[] args)
+        internal static void Send(Component target, string message, params object[] args)
         {
             var method = FindMethod(target.GetType(), message, args.Length);
             if (method == null)
@@ -173,18 +169,10 @@ namespace UnityEngine
                 }
                 if (method == null)
                 {
-                    return null;
+                    return;
                 }
             }
-            try
-            {
-                return method.Invoke(target, args);
-            }
-            catch (TargetInvocationException e)
-            {
-                Debug.LogException(e.InnerException);
-                return null;
-            }
+            method.Invoke(target, args);
         }
 
         internal static void QueueDestroy(Object obj, float delay)
@@ -228,7 +216,7 @@ namespace UnityEngine
                 {
                     Send(b, "OnDisable");
                 }
-                StopCoroutines(b, null);
+                StopCoroutines(b);
                 CancelInvokes(b, null);
                 if (b.awoken)
                 {
@@ -258,7 +246,7 @@ namespace UnityEngine
                     else if (b.enabled && b.awoken)
                     {
                         Send(b, "OnDisable");
-                        StopCoroutines(b, null);
+                        StopCoroutines(b);
                     }
                 }
             }
@@ -281,9 +269,9 @@ namespace UnityEngine
             }
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> which)
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
-            foreach (var c in coroutines.Where(x => x.owner == owner && (which == null || which(x))).ToArray())
+            foreach (var c in coroutines.Where(x => x.owner == owner).ToArray())
             {
                 c.Finish();
             }
@@ -299,11 +287,6 @@ namespace UnityEngine
             invokes.RemoveAll(x => x.owner == owner && (method == null || x.method == method));
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return invokes.Any(x => x.owner == owner && (method == null || x.method == method));
-        }
-
         private class Invocation
         {
             public MonoBehaviour owner;
@@ -313,23 +296,11 @@ namespace UnityEngine
 
             public void Step()
             {
-                if (owner == null)
-                {
-                    invokes.Remove(this);
-                    return;
-                }
                 if (Time.time + 1e-5f < time)
                 {
                     return;
                 }
-                if (rate > 0)
-                {
-                    time += rate;
-                }
-                else
-                {
-                    invokes.Remove(this);
-                }
+                time += rate;
                 Send(owner, method);
             }
         }

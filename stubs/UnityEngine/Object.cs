@@ -64,11 +64,6 @@ namespace UnityEngine
             }
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            Engine.DestroyNow(obj);
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target as GameObject ?? (target as Component)?.gameObject;
@@ -110,22 +105,19 @@ namespace UnityEngine
         {
         }
 
+        /// <summary>
+        /// Of the component types only a Transform type is used: the object's transform is of that
+        /// type (RectTransform for UI), else a Transform.
+        /// </summary>
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
             sceneData = SceneManager.activeScene;
             Engine.objects.Add(this);
-            var transformType = components.FirstOrDefault(typeof(Transform).IsAssignableFrom) ?? typeof(Transform);
-            transform = (Transform)Attach(transformType);
-            foreach (var type in components.Where(x => x != transformType))
-            {
-                AddComponent(type);
-            }
+            transform = (Transform)Attach(components.FirstOrDefault(typeof(Transform).IsAssignableFrom) ?? typeof(Transform));
         }
 
-        public Transform transform { get; private set; }
-
-        public GameObject gameObject => this;
+        public Transform transform { get; }
 
         public Scene scene => new Scene(transform.root.gameObject.sceneData);
 
@@ -154,15 +146,6 @@ namespace UnityEngine
 
         public Component AddComponent(Type componentType)
         {
-            if (typeof(Transform).IsAssignableFrom(componentType))
-            {
-                var old = transform;
-                var replaced = (Transform)Attach(componentType);
-                replaced.TakeOver(old);
-                components.Remove(old);
-                transform = replaced;
-                return replaced;
-            }
             var component = Attach(componentType);
             if (component is MonoBehaviour b)
             {
@@ -183,12 +166,7 @@ namespace UnityEngine
 
         public T GetComponent<T>()
         {
-            return (T)(object)GetComponent(typeof(T));
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return components.FirstOrDefault(x => !x.destroyed && type.IsInstanceOfType(x));
+            return GetComponents<T>().FirstOrDefault();
         }
 
         public T[] GetComponents<T>()
@@ -213,10 +191,10 @@ namespace UnityEngine
         {
             for (var t = transform; t != null; t = t.parent)
             {
-                var found = t.gameObject.GetComponent(typeof(T));
+                var found = t.gameObject.GetComponent<T>();
                 if (found != null)
                 {
-                    return (T)(object)found;
+                    return found;
                 }
             }
             return default(T);
@@ -244,11 +222,7 @@ namespace UnityEngine
 
         public Transform transform => gameObject.transform;
 
-        public string tag { get; set; }
-
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
 
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
 
@@ -303,19 +277,9 @@ namespace UnityEngine
             routine?.Finish();
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            Engine.StopCoroutines(this, x => x.routine == routine);
-        }
-
         public void StopAllCoroutines()
         {
-            Engine.StopCoroutines(this, null);
-        }
-
-        public void Invoke(string methodName, float time)
-        {
-            Engine.AddInvoke(this, methodName, time, 0);
+            Engine.StopCoroutines(this);
         }
 
         public void InvokeRepeating(string methodName, float time, float repeatRate)
@@ -323,24 +287,9 @@ namespace UnityEngine
             Engine.AddInvoke(this, methodName, time, repeatRate);
         }
 
-        public void CancelInvoke()
-        {
-            Engine.CancelInvokes(this, null);
-        }
-
         public void CancelInvoke(string methodName)
         {
             Engine.CancelInvokes(this, methodName);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return Engine.IsInvoking(this, methodName);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 
@@ -359,72 +308,41 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// A running coroutine: nested enumerators run inside it, yield null waits a frame.
+    /// A running coroutine: yield null waits a frame, WaitForSeconds its seconds.
     /// </summary>
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
-        internal readonly IEnumerator routine;
-        private readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
+        private readonly IEnumerator _routine;
         private float _waitUntil;
-        private Coroutine _waitFor;
-        internal bool done;
+        private bool _done;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            this.routine = routine;
-            _stack.Push(routine);
+            _routine = routine;
         }
 
         internal void Finish()
         {
-            done = true;
+            _done = true;
             Engine.coroutines.Remove(this);
         }
 
         internal void Step()
         {
-            if (done || (_waitFor != null && !_waitFor.done) || Time.time + 1e-5f < _waitUntil)
+            if (_done || Time.time + 1e-5f < _waitUntil)
             {
                 return;
             }
-            _waitFor = null;
-            while (_stack.Count > 0 && !done)
+            if (!_routine.MoveNext())
             {
-                var top = _stack.Peek();
-                bool moved;
-                try
-                {
-                    moved = top.MoveNext();
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                    Finish();
-                    return;
-                }
-                if (!moved)
-                {
-                    _stack.Pop();
-                    continue;
-                }
-                switch (top.Current)
-                {
-                    case IEnumerator nested:
-                        _stack.Push(nested);
-                        continue;
-                    case WaitForSeconds wait:
-                        _waitUntil = Time.time + wait.seconds;
-                        return;
-                    case Coroutine other:
-                        _waitFor = other;
-                        return;
-                    default:
-                        return;
-                }
+                Finish();
             }
-            Finish();
+            else if (_routine.Current is WaitForSeconds wait)
+            {
+                _waitUntil = Time.time + wait.seconds;
+            }
         }
     }
 
