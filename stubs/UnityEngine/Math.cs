@@ -17,8 +17,6 @@ namespace UnityEngine
 
         public static Vector2 zero => new Vector2(0, 0);
 
-        public static Vector2 one => new Vector2(1, 1);
-
         public float sqrMagnitude => x * x + y * y;
 
         public float magnitude => Mathf.Sqrt(sqrMagnitude);
@@ -54,8 +52,6 @@ namespace UnityEngine
 
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
 
-        public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
-
         public override bool Equals(object other) => other is Vector2 v && this == v;
 
         public override int GetHashCode() => x.GetHashCode() ^ y.GetHashCode() << 2;
@@ -82,8 +78,6 @@ namespace UnityEngine
 
         public static Vector3 forward => new Vector3(0, 0, 1);
 
-        public static Vector3 back => new Vector3(0, 0, -1);
-
         public static Vector3 up => new Vector3(0, 1, 0);
 
         public static Vector3 right => new Vector3(1, 0, 0);
@@ -98,17 +92,11 @@ namespace UnityEngine
 
         public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
 
-        public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
-
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
 
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
 
-        public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
-
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-
-        public static Vector3 operator *(float d, Vector3 a) => a * d;
 
         public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
 
@@ -238,20 +226,11 @@ namespace UnityEngine
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
 
         public static float Clamp01(float value) => Clamp(value, 0, 1);
-
-        public static float Max(float a, float b) => Math.Max(a, b);
-
-        public static float Min(float a, float b) => Math.Min(a, b);
     }
 
     public static class Random
     {
-        private static System.Random _random = new System.Random();
-
-        public static void InitState(int seed)
-        {
-            _random = new System.Random(seed);
-        }
+        private static readonly System.Random _random = new System.Random();
 
         /// <summary>
         /// A float between min and max, both included.
@@ -260,15 +239,5 @@ namespace UnityEngine
         {
             return min + (float)_random.NextDouble() * (max - min);
         }
-
-        /// <summary>
-        /// An int from min included to max excluded.
-        /// </summary>
-        public static int Range(int min, int max)
-        {
-            return max <= min ? min : _random.Next(min, max);
-        }
-
-        public static float value => (float)_random.NextDouble();
     }
 }
