@@ -68,24 +68,14 @@ namespace UnityEngine
 
     public static class PlayerPrefs
     {
-        private static readonly Dictionary<string, object> _values = new Dictionary<string, object>();
+        private static readonly Dictionary<string, float> _values = new Dictionary<string, float>();
 
         public static float GetFloat(string key, float defaultValue = 0)
         {
-            return _values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
+            return _values.TryGetValue(key, out var v) ? v : defaultValue;
         }
 
         public static void SetFloat(string key, float value)
-        {
-            _values[key] = value;
-        }
-
-        public static int GetInt(string key, int defaultValue = 0)
-        {
-            return _values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-        }
-
-        public static void SetInt(string key, int value)
         {
             _values[key] = value;
         }
