@@ -14,8 +14,7 @@ namespace UnityEngine.SceneManagement
 
     public enum LoadSceneMode
     {
-        Single,
-        Additive
+        Single
     }
 
     public struct Scene
@@ -29,11 +28,7 @@ namespace UnityEngine.SceneManagement
 
         public int buildIndex => _data?.buildIndex ?? -1;
 
-        public string path => _data?.path;
-
         public string name => System.IO.Path.GetFileNameWithoutExtension(_data?.path ?? string.Empty);
-
-        public bool isLoaded => IsValid();
 
         public bool IsValid()
         {
