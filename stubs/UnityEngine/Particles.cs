@@ -93,10 +93,5 @@ namespace UnityEngine
                 _cycleStart = Time.time;
             }
         }
-
-        public void Stop()
-        {
-            _playing = false;
-        }
     }
 }
