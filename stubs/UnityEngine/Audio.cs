@@ -6,8 +6,6 @@ namespace UnityEngine
     {
         public int samples { get; private set; }
 
-        public int channels { get; private set; }
-
         public int frequency { get; private set; }
 
         /// <summary>
@@ -17,7 +15,7 @@ namespace UnityEngine
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+            return new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
         }
     }
 
