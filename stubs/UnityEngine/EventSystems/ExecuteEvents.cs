@@ -1,6 +1,5 @@
 // Stand-in for Unity's UnityEngine.EventSystems: the pointer handler interfaces, the event data
 // and ExecuteEvents, with which the host (in the EventSystem's place) delivers a pointer event.
-using System;
 using System.Linq;
 
 namespace UnityEngine.EventSystems
@@ -42,11 +41,11 @@ namespace UnityEngine.EventSystems
         {
         }
 
-        public bool used { get; private set; }
-
+        /// <summary>
+        /// Does nothing here: nothing asks whether an event was used.
+        /// </summary>
         public void Use()
         {
-            used = true;
         }
     }
 
@@ -85,7 +84,7 @@ namespace UnityEngine.EventSystems
 
         /// <summary>
         /// Calls the handler on every component of the target that implements it (behaviours only
-        /// when active and enabled); a handler's exception is logged. True when one was called.
+        /// when active and enabled). True when one was called.
         /// </summary>
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor)
             where T : IEventSystemHandler
@@ -96,14 +95,7 @@ namespace UnityEngine.EventSystems
                                  .ToArray();
             foreach (var handler in handlers)
             {
-                try
-                {
-                    functor(handler, eventData);
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                }
+                functor(handler, eventData);
             }
             return handlers.Length > 0;
         }
