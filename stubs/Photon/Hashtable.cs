@@ -7,14 +7,6 @@ namespace ExitGames.Client.Photon
 {
     public partial class Hashtable : Dictionary<object, object>
     {
-        public Hashtable()
-        {
-        }
-
-        public Hashtable(int x) : base(x)
-        {
-        }
-
         /// <summary>
         /// Reads null for a missing key; a set adds or overwrites.
         /// </summary>
@@ -29,16 +21,6 @@ namespace ExitGames.Client.Photon
             {
                 base[key] = value;
             }
-        }
-
-        public object Clone()
-        {
-            var copy = new Hashtable();
-            foreach (var pair in this)
-            {
-                copy[pair.Key] = pair.Value;
-            }
-            return copy;
         }
     }
 }
