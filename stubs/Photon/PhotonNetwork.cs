@@ -86,11 +86,6 @@ public static partial class PhotonNetwork
     /// </summary>
     public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
     {
-        if (!isConnected || currentRoom != null)
-        {
-            Debug.LogError("CreateRoom failed: " + (isConnected ? "already in a room." : "not connected."));
-            return false;
-        }
         roomOptions = roomOptions ?? new RoomOptions();
         currentRoom = new Room(string.IsNullOrEmpty(roomName) ? Guid.NewGuid().ToString() : roomName, roomOptions.MaxPlayers);
         if (roomOptions.CustomRoomProperties != null)
@@ -108,10 +103,6 @@ public static partial class PhotonNetwork
     /// </summary>
     public static bool LeaveRoom()
     {
-        if (currentRoom == null)
-        {
-            return false;
-        }
         currentRoom = null;
         localPlayer.ID = -1;
         return true;
@@ -137,11 +128,6 @@ public static partial class PhotonNetwork
     /// </summary>
     public static bool RaiseEvent(byte eventCode, object eventContent, bool sendReliable, RaiseEventOptions options)
     {
-        if (currentRoom == null)
-        {
-            Debug.LogWarning("RaiseEvent() failed: not in a room.");
-            return false;
-        }
         var caching = options == null ? EventCaching.DoNotCache : options.CachingOption;
         var cache = currentRoom.cachedEvents;
         switch (caching)
@@ -168,10 +154,6 @@ public static partial class PhotonNetwork
     /// </summary>
     public static PhotonPlayer AddRemotePlayer(string nickName)
     {
-        if (currentRoom == null)
-        {
-            throw new InvalidOperationException("AddRemotePlayer: the local client is not in a room.");
-        }
         var newPlayer = new PhotonPlayer(false, ++currentRoom.lastActorId, nickName);
         currentRoom.players.Add(newPlayer);
         SendToPunBehaviours(x => x.OnPhotonPlayerConnected(newPlayer));
@@ -204,8 +186,7 @@ public static partial class PhotonNetwork
     }
 
     /// <summary>
-    /// Gives a Photon callback to every Photon.PunBehaviour of the scene; like Unity's messages,
-    /// an exception is logged and the others still get it.
+    /// Gives a Photon callback to every Photon.PunBehaviour of the scene.
     /// </summary>
     internal static void SendToPunBehaviours(Action<Photon.PunBehaviour> callback)
     {
@@ -215,14 +196,7 @@ public static partial class PhotonNetwork
             {
                 continue;
             }
-            try
-            {
-                callback(behaviour);
-            }
-            catch (Exception e)
-            {
-                Debug.LogException(e);
-            }
+            callback(behaviour);
         }
     }
 
@@ -245,25 +219,10 @@ public partial class RoomOptions
 
 public partial class TypedLobby
 {
-    public static readonly TypedLobby Default = new TypedLobby();
-
-    public string Name;
-
-    public TypedLobby()
-    {
-        Name = string.Empty;
-    }
-
-    public TypedLobby(string name)
-    {
-        Name = name;
-    }
 }
 
 public partial class RaiseEventOptions
 {
-    public static readonly RaiseEventOptions Default = new RaiseEventOptions();
-
     public EventCaching CachingOption;
 }
 
