@@ -11,8 +11,6 @@ public partial class PhotonView : Photon.MonoBehaviour
 {
     public List<Component> ObservedComponents = new List<Component>();
 
-    public int viewID { get; set; }
-
     /// <summary>
     /// The ID of the owning player; 0 for a scene view that no one owns (the master acts for it).
     /// </summary>
@@ -51,11 +49,6 @@ public partial class PhotonView : Photon.MonoBehaviour
         return component.GetComponent<PhotonView>();
     }
 
-    public static PhotonView Get(GameObject gameObj)
-    {
-        return gameObj.GetComponent<PhotonView>();
-    }
-
     public void TransferOwnership(PhotonPlayer newOwner)
     {
         TransferOwnership(newOwner == null ? 0 : newOwner.ID);
@@ -67,32 +60,24 @@ public partial class PhotonView : Photon.MonoBehaviour
     }
 
     /// <summary>
-    /// Calls a [PunRPC] method on every client the target names. Here only this client runs: for
-    /// All, AllBuffered, AllViaServer, AllBufferedViaServer, and MasterClient when it is the
-    /// master, the method of that name runs at once on each component of this GameObject that
-    /// has one (a last PhotonMessageInfo parameter gets the call's info); Others runs nothing.
+    /// Calls a [PunRPC] method on every client (both targets name all of them). Here only this
+    /// client runs: the method of that name runs at once on each component of this GameObject
+    /// that has one.
     /// </summary>
     public void RPC(string methodName, PhotonTargets target, params object[] parameters)
     {
-        if (!RunsHere(target))
-        {
-            return;
-        }
-        var args = parameters ?? new object[0];
-        var info = new PhotonMessageInfo(PhotonNetwork.player, (int)(PhotonNetwork.time * 1000), this);
         var found = false;
         foreach (var behaviour in gameObject.GetComponents<UnityEngine.MonoBehaviour>())
         {
-            var method = FindRpc(behaviour.GetType(), methodName, args);
+            var method = FindRpc(behaviour.GetType(), methodName);
             if (method == null)
             {
                 continue;
             }
             found = true;
-            var call = method.GetParameters().Length == args.Length ? args : args.Concat(new object[] { info }).ToArray();
             try
             {
-                method.Invoke(behaviour, call);
+                method.Invoke(behaviour, parameters);
             }
             catch (TargetInvocationException e)
             {
@@ -101,64 +86,29 @@ public partial class PhotonView : Photon.MonoBehaviour
         }
         if (!found)
         {
-            Debug.LogError("PhotonView with ID " + viewID + " has no method \"" + methodName
-                           + "\" marked with the [PunRPC] attribute that takes these arguments.");
-        }
-    }
-
-    private static bool RunsHere(PhotonTargets target)
-    {
-        switch (target)
-        {
-            case PhotonTargets.All:
-            case PhotonTargets.AllBuffered:
-            case PhotonTargets.AllViaServer:
-            case PhotonTargets.AllBufferedViaServer:
-                return true;
-            case PhotonTargets.MasterClient:
-                return PhotonNetwork.isMasterClient;
-            default:
-                return false;
+            Debug.LogError("PhotonView of " + name + " has no method \"" + methodName
+                           + "\" marked with the [PunRPC] attribute.");
         }
     }
 
     /// <summary>
-    /// The [PunRPC] method of that name, public or private, through the class hierarchy, whose
-    /// parameters take the arguments (and maybe a last PhotonMessageInfo).
+    /// The [PunRPC] method of that name, public or private, through the class hierarchy (no RPC
+    /// name of the game is overloaded).
     /// </summary>
-    private static MethodInfo FindRpc(Type type, string methodName, object[] args)
+    private static MethodInfo FindRpc(Type type, string methodName)
     {
         const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         for (var t = type; t != null && t != typeof(UnityEngine.MonoBehaviour); t = t.BaseType)
         {
             foreach (var method in t.GetMethods(flags))
             {
-                if (method.Name == methodName && method.IsDefined(typeof(PunRPC), false) && Takes(method, args))
+                if (method.Name == methodName && method.IsDefined(typeof(PunRPC), false))
                 {
                     return method;
                 }
             }
         }
         return null;
-    }
-
-    private static bool Takes(MethodInfo method, object[] args)
-    {
-        var ps = method.GetParameters();
-        var withInfo = ps.Length == args.Length + 1 && ps[ps.Length - 1].ParameterType == typeof(PhotonMessageInfo);
-        if (ps.Length != args.Length && !withInfo)
-        {
-            return false;
-        }
-        for (var i = 0; i < args.Length; i++)
-        {
-            var type = ps[i].ParameterType;
-            if (args[i] == null ? type.IsValueType && Nullable.GetUnderlyingType(type) == null : !type.IsInstanceOfType(args[i]))
-            {
-                return false;
-            }
-        }
-        return true;
     }
 }
 
@@ -170,32 +120,12 @@ public class PunRPC : Attribute
 public enum PhotonTargets
 {
     All,
-    Others,
-    MasterClient,
-    AllBuffered,
-    OthersBuffered,
-    AllViaServer,
-    AllBufferedViaServer
+    AllViaServer
 }
 
+/// <summary>
+/// The type of OnPhotonSerializeView's info; nothing calls that method here, so it has no members.
+/// </summary>
 public struct PhotonMessageInfo
 {
-    private readonly int timeInt;
-    public readonly PhotonPlayer sender;
-    public readonly PhotonView photonView;
-
-    public PhotonMessageInfo(PhotonPlayer player, int timestamp, PhotonView view)
-    {
-        sender = player;
-        timeInt = timestamp;
-        photonView = view;
-    }
-
-    /// <summary>
-    /// When the message was sent, in seconds of PhotonNetwork.time.
-    /// </summary>
-    public double timestamp
-    {
-        get { return timeInt / 1000.0; }
-    }
 }
