@@ -50,9 +50,4 @@ public partial class PhotonPlayer
             PhotonNetwork.SendToPunBehaviours(x => x.OnPhotonPlayerPropertiesChanged(playerAndUpdatedProps));
         }
     }
-
-    public override string ToString()
-    {
-        return "#" + ID.ToString("00") + " '" + NickName + "'" + (IsMasterClient ? "(master)" : "");
-    }
 }

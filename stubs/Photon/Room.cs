@@ -61,11 +61,6 @@ public partial class Room
         }
     }
 
-    public override string ToString()
-    {
-        return "Room: '" + Name + "' " + PlayerCount + "/" + MaxPlayers;
-    }
-
     /// <summary>
     /// Stand-in only: one event of the room's cache.
     /// </summary>
