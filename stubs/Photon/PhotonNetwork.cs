@@ -132,9 +132,8 @@ public static partial class PhotonNetwork
         var cache = currentRoom.cachedEvents;
         switch (caching)
         {
-            case EventCaching.AddToRoomCache:
             case EventCaching.AddToRoomCacheGlobal:
-                cache.Add(new Room.CachedEvent(eventCode, eventContent, localPlayer.ID, caching));
+                cache.Add(new Room.CachedEvent(eventCode, eventContent));
                 break;
             case EventCaching.RemoveFromRoomCache:
                 cache.RemoveAll(x => x.Code == eventCode);
@@ -229,7 +228,6 @@ public partial class RaiseEventOptions
 public enum EventCaching : byte
 {
     DoNotCache = 0,
-    AddToRoomCache = 4,
     AddToRoomCacheGlobal = 5,
     RemoveFromRoomCache = 6
 }

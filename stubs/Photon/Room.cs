@@ -36,8 +36,8 @@ public partial class Room
 
     /// <summary>
     /// Stand-in only: the events the room keeps for players who join later, in the order they
-    /// were raised (RaiseEvent with AddToRoomCache / AddToRoomCacheGlobal adds one,
-    /// RemoveFromRoomCache removes those of its code).
+    /// were raised (RaiseEvent with AddToRoomCacheGlobal adds one; only RaiseEvent with
+    /// RemoveFromRoomCache removes any: those of its code).
     /// </summary>
     public IReadOnlyList<CachedEvent> CachedEvents
     {
@@ -66,24 +66,14 @@ public partial class Room
     /// </summary>
     public sealed class CachedEvent
     {
-        internal CachedEvent(byte code, object content, int senderId, EventCaching cachingOption)
+        internal CachedEvent(byte code, object content)
         {
             Code = code;
             Content = content;
-            SenderId = senderId;
-            CachingOption = cachingOption;
         }
 
         public byte Code { get; private set; }
 
         public object Content { get; private set; }
-
-        public int SenderId { get; private set; }
-
-        /// <summary>
-        /// AddToRoomCache (kept while its sender is in the room) or AddToRoomCacheGlobal (kept
-        /// for the room's life).
-        /// </summary>
-        public EventCaching CachingOption { get; private set; }
     }
 }
