@@ -8,8 +8,8 @@ public interface IPunObservable
 }
 
 /// <summary>
-/// The stream an observed component writes to or reads from; the game's own observer sends
-/// nothing, so it holds nothing here.
+/// The type of OnPhotonSerializeView's stream; nothing calls that method here (PhotonHandler
+/// serializes no views), so it has no members.
 /// </summary>
 public partial class PhotonStream
 {
