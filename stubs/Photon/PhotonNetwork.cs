@@ -2,7 +2,6 @@
 // are stood in (the host adds remote players and delivers their events through OnEventCall).
 using System;
 using System.Collections;
-using System.Linq;
 using UnityEngine;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
