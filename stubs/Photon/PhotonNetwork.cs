@@ -2,7 +2,6 @@
 // are stood in (the host adds remote players and delivers their events through OnEventCall).
 using System;
 using System.Collections;
-using System.Linq;
 using UnityEngine;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
@@ -86,11 +85,6 @@ public static partial class PhotonNetwork
     /// </summary>
     public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
     {
-        if (!isConnected || currentRoom != null)
-        {
-            Debug.LogError("CreateRoom failed: " + (isConnected ? "already in a room." : "not connected."));
-            return false;
-        }
         roomOptions = roomOptions ?? new RoomOptions();
         currentRoom = new Room(string.IsNullOrEmpty(roomName) ? Guid.NewGuid().ToString() : roomName, roomOptions.MaxPlayers);
         if (roomOptions.CustomRoomProperties != null)
@@ -108,10 +102,6 @@ public static partial class PhotonNetwork
     /// </summary>
     public static bool LeaveRoom()
     {
-        if (currentRoom == null)
-        {
-            return false;
-        }
         currentRoom = null;
         localPlayer.ID = -1;
         return true;
@@ -137,18 +127,12 @@ public static partial class PhotonNetwork
     /// </summary>
     public static bool RaiseEvent(byte eventCode, object eventContent, bool sendReliable, RaiseEventOptions options)
     {
-        if (currentRoom == null)
-        {
-            Debug.LogWarning("RaiseEvent() failed: not in a room.");
-            return false;
-        }
         var caching = options == null ? EventCaching.DoNotCache : options.CachingOption;
         var cache = currentRoom.cachedEvents;
         switch (caching)
         {
-            case EventCaching.AddToRoomCache:
             case EventCaching.AddToRoomCacheGlobal:
-                cache.Add(new Room.CachedEvent(eventCode, eventContent, localPlayer.ID, caching));
+                cache.Add(new Room.CachedEvent(eventCode, eventContent));
                 break;
             case EventCaching.RemoveFromRoomCache:
                 cache.RemoveAll(x => x.Code == eventCode);
@@ -168,10 +152,6 @@ public static partial class PhotonNetwork
     /// </summary>
     public static PhotonPlayer AddRemotePlayer(string nickName)
     {
-        if (currentRoom == null)
-        {
-            throw new InvalidOperationException("AddRemotePlayer: the local client is not in a room.");
-        }
         var newPlayer = new PhotonPlayer(false, ++currentRoom.lastActorId, nickName);
         currentRoom.players.Add(newPlayer);
         SendToPunBehaviours(x => x.OnPhotonPlayerConnected(newPlayer));
@@ -204,8 +184,7 @@ public static partial class PhotonNetwork
     }
 
     /// <summary>
-    /// Gives a Photon callback to every Photon.PunBehaviour of the scene; like Unity's messages,
-    /// an exception is logged and the others still get it.
+    /// Gives a Photon callback to every Photon.PunBehaviour of the scene.
     /// </summary>
     internal static void SendToPunBehaviours(Action<Photon.PunBehaviour> callback)
     {
@@ -215,14 +194,7 @@ public static partial class PhotonNetwork
             {
                 continue;
             }
-            try
-            {
-                callback(behaviour);
-            }
-            catch (Exception e)
-            {
-                Debug.LogException(e);
-            }
+            callback(behaviour);
         }
     }
 
@@ -245,32 +217,16 @@ public partial class RoomOptions
 
 public partial class TypedLobby
 {
-    public static readonly TypedLobby Default = new TypedLobby();
-
-    public string Name;
-
-    public TypedLobby()
-    {
-        Name = string.Empty;
-    }
-
-    public TypedLobby(string name)
-    {
-        Name = name;
-    }
 }
 
 public partial class RaiseEventOptions
 {
-    public static readonly RaiseEventOptions Default = new RaiseEventOptions();
-
     public EventCaching CachingOption;
 }
 
 public enum EventCaching : byte
 {
     DoNotCache = 0,
-    AddToRoomCache = 4,
     AddToRoomCacheGlobal = 5,
     RemoveFromRoomCache = 6
 }
