@@ -20,7 +20,7 @@ public static partial class PhotonNetwork
 
     private static bool isConnected;
     private static Room currentRoom;
-    private static PhotonPlayer localPlayer = new PhotonPlayer(true, -1, "");
+    private static PhotonPlayer localPlayer = new PhotonPlayer(-1, "");
 
     static PhotonNetwork()
     {
@@ -86,7 +86,7 @@ public static partial class PhotonNetwork
     public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
     {
         roomOptions = roomOptions ?? new RoomOptions();
-        currentRoom = new Room(string.IsNullOrEmpty(roomName) ? Guid.NewGuid().ToString() : roomName, roomOptions.MaxPlayers);
+        currentRoom = new Room(roomOptions.MaxPlayers);
         if (roomOptions.CustomRoomProperties != null)
         {
             MergeProperties(currentRoom.CustomProperties, roomOptions.CustomRoomProperties);
@@ -152,7 +152,7 @@ public static partial class PhotonNetwork
     /// </summary>
     public static PhotonPlayer AddRemotePlayer(string nickName)
     {
-        var newPlayer = new PhotonPlayer(false, ++currentRoom.lastActorId, nickName);
+        var newPlayer = new PhotonPlayer(++currentRoom.lastActorId, nickName);
         currentRoom.players.Add(newPlayer);
         SendToPunBehaviours(x => x.OnPhotonPlayerConnected(newPlayer));
         return newPlayer;
@@ -202,7 +202,7 @@ public static partial class PhotonNetwork
     {
         isConnected = false;
         currentRoom = null;
-        localPlayer = new PhotonPlayer(true, -1, "");
+        localPlayer = new PhotonPlayer(-1, "");
         isMessageQueueRunning = true;
         OnEventCall = null;
     }

@@ -6,9 +6,8 @@ public partial class PhotonPlayer
 {
     private readonly Hashtable customProperties = new Hashtable();
 
-    public PhotonPlayer(bool isLocal, int actorID, string name)
+    public PhotonPlayer(int actorID, string name)
     {
-        IsLocal = isLocal;
         ID = actorID;
         NickName = name;
     }
@@ -19,13 +18,6 @@ public partial class PhotonPlayer
     public int ID { get; internal set; }
 
     public string NickName { get; set; }
-
-    public bool IsLocal { get; private set; }
-
-    public bool IsMasterClient
-    {
-        get { return PhotonNetwork.masterClient == this; }
-    }
 
     public Hashtable CustomProperties
     {

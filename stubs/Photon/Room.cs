@@ -11,13 +11,10 @@ public partial class Room
     internal PhotonPlayer masterClient;
     internal int lastActorId;
 
-    internal Room(string roomName, int maxPlayers)
+    internal Room(int maxPlayers)
     {
-        Name = roomName;
         MaxPlayers = maxPlayers;
     }
-
-    public string Name { get; private set; }
 
     /// <summary>
     /// 0 means no limit.
