@@ -1,5 +1,5 @@
-// Stand-in for UniRx's UniRx.ObservableExtensions: Subscribe with delegates. As in UniRx, an
-// error with no onError handler is thrown.
+// Stand-in for UniRx's UniRx.ObservableExtensions: Subscribe with an onNext delegate. As in UniRx,
+// an error is thrown, there being no onError handler.
 using System;
 using RxSubscribe = System.ObservableExtensions;
 
@@ -10,21 +10,6 @@ namespace UniRx
         public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext)
         {
             return RxSubscribe.Subscribe(source, onNext);
-        }
-
-        public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError)
-        {
-            return RxSubscribe.Subscribe(source, onNext, onError);
-        }
-
-        public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action onCompleted)
-        {
-            return RxSubscribe.Subscribe(source, onNext, onCompleted);
-        }
-
-        public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError, Action onCompleted)
-        {
-            return RxSubscribe.Subscribe(source, onNext, onError, onCompleted);
         }
     }
 }
