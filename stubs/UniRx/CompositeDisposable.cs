@@ -9,23 +9,9 @@ namespace UniRx
         private readonly List<IDisposable> items = new List<IDisposable>();
         private bool isDisposed;
 
-        public int Count
-        {
-            get { return items.Count; }
-        }
-
-        public bool IsDisposed
-        {
-            get { return isDisposed; }
-        }
-
         // Once disposed, whatever is added is disposed at once.
         public void Add(IDisposable item)
         {
-            if (item == null)
-            {
-                throw new ArgumentNullException("item");
-            }
             if (isDisposed)
             {
                 item.Dispose();

@@ -10,31 +10,14 @@ namespace UniRx
         public static T AddTo<T>(this T disposable, CompositeDisposable container)
             where T : IDisposable
         {
-            if (disposable == null)
-            {
-                throw new ArgumentNullException("disposable");
-            }
-            if (container == null)
-            {
-                throw new ArgumentNullException("container");
-            }
             container.Add(disposable);
             return disposable;
         }
 
-        // Disposed when the component's GameObject is destroyed (at once if it already is).
+        // Disposed when the component's GameObject is destroyed.
         public static T AddTo<T>(this T disposable, Component component)
             where T : IDisposable
         {
-            if (disposable == null)
-            {
-                throw new ArgumentNullException("disposable");
-            }
-            if (component == null)
-            {
-                disposable.Dispose();
-                return disposable;
-            }
             GameObject gameObject = component.gameObject;
             DisposeOnDestroy trigger = gameObject.GetComponent<DisposeOnDestroy>();
             if (trigger == null)
