@@ -4,7 +4,7 @@ using System.Reactive.Subjects;
 
 namespace UniRx
 {
-    public class ReactiveCommand<T> : IObservable<T>, IDisposable
+    public class ReactiveCommand<T> : IObservable<T>
     {
         private readonly Subject<T> subject = new Subject<T>();
 
@@ -18,12 +18,6 @@ namespace UniRx
         public IDisposable Subscribe(IObserver<T> observer)
         {
             return subject.Subscribe(observer);
-        }
-
-        // Completes every subscriber.
-        public void Dispose()
-        {
-            subject.OnCompleted();
         }
     }
 }

@@ -3,22 +3,15 @@
 using System;
 using System.Collections.Generic;
 using System.Reactive.Subjects;
-using RxDisposable = System.Reactive.Disposables.Disposable;
 
 namespace UniRx
 {
     [Serializable]
-    public class ReactiveProperty<T> : IObservable<T>, IDisposable
+    public class ReactiveProperty<T> : IObservable<T>
     {
         private T value;
         [NonSerialized]
         private Subject<T> subject;
-        [NonSerialized]
-        private bool isDisposed;
-
-        public ReactiveProperty()
-        {
-        }
 
         public ReactiveProperty(T initialValue)
         {
@@ -47,11 +40,6 @@ namespace UniRx
 
         public IDisposable Subscribe(IObserver<T> observer)
         {
-            if (isDisposed)
-            {
-                observer.OnCompleted();
-                return RxDisposable.Empty;
-            }
             observer.OnNext(value);
             if (subject == null)
             {
@@ -59,34 +47,11 @@ namespace UniRx
             }
             return subject.Subscribe(observer);
         }
-
-        // Completes every subscriber.
-        public void Dispose()
-        {
-            if (isDisposed)
-            {
-                return;
-            }
-            isDisposed = true;
-            if (subject != null)
-            {
-                subject.OnCompleted();
-            }
-        }
-
-        public override string ToString()
-        {
-            return value == null ? "(null)" : value.ToString();
-        }
     }
 
     [Serializable]
     public class IntReactiveProperty : ReactiveProperty<int>
     {
-        public IntReactiveProperty()
-        {
-        }
-
         public IntReactiveProperty(int initialValue)
             : base(initialValue)
         {
@@ -96,10 +61,6 @@ namespace UniRx
     [Serializable]
     public class StringReactiveProperty : ReactiveProperty<string>
     {
-        public StringReactiveProperty()
-        {
-        }
-
         public StringReactiveProperty(string initialValue)
             : base(initialValue)
         {

@@ -7,16 +7,15 @@ using RxSubscribe = System.ObservableExtensions;
 
 namespace UniRx
 {
-    public class ReadOnlyReactiveProperty<T> : IObservable<T>, IDisposable
+    public class ReadOnlyReactiveProperty<T> : IObservable<T>
     {
         private readonly Subject<T> subject = new Subject<T>();
-        private readonly IDisposable sourceSubscription;
         private T value;
         private bool hasValue;
 
         public ReadOnlyReactiveProperty(IObservable<T> source)
         {
-            sourceSubscription = RxSubscribe.Subscribe(source, OnSourceNext, subject.OnError, subject.OnCompleted);
+            RxSubscribe.Subscribe(source, OnSourceNext, subject.OnError, subject.OnCompleted);
         }
 
         // default(T) until the source gives a value.
@@ -32,18 +31,6 @@ namespace UniRx
                 observer.OnNext(value);
             }
             return subject.Subscribe(observer);
-        }
-
-        // Leaves the source and completes every subscriber.
-        public void Dispose()
-        {
-            sourceSubscription.Dispose();
-            subject.OnCompleted();
-        }
-
-        public override string ToString()
-        {
-            return value == null ? "(null)" : value.ToString();
         }
 
         private void OnSourceNext(T next)
