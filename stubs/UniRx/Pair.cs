@@ -24,10 +24,5 @@ namespace UniRx
         {
             get { return current; }
         }
-
-        public override string ToString()
-        {
-            return "(" + previous + ", " + current + ")";
-        }
     }
 }
