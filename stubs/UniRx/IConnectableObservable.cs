@@ -12,23 +12,21 @@ namespace UniRx
     // Wraps a System.Reactive connectable so that it is one of UniRx as well.
     internal sealed class ConnectableObservable<T> : IConnectableObservable<T>, System.Reactive.Subjects.IConnectableObservable<T>
     {
-        private readonly IObservable<T> source;
-        private readonly Func<IDisposable> connect;
+        private readonly System.Reactive.Subjects.IConnectableObservable<T> inner;
 
-        internal ConnectableObservable(IObservable<T> source, Func<IDisposable> connect)
+        internal ConnectableObservable(System.Reactive.Subjects.IConnectableObservable<T> inner)
         {
-            this.source = source;
-            this.connect = connect;
+            this.inner = inner;
         }
 
         public IDisposable Connect()
         {
-            return connect();
+            return inner.Connect();
         }
 
         public IDisposable Subscribe(IObserver<T> observer)
         {
-            return source.Subscribe(observer);
+            return inner.Subscribe(observer);
         }
     }
 }

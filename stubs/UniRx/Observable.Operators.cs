@@ -3,7 +3,6 @@
 using System;
 using Rx = System.Reactive.Linq.Observable;
 using RxCompositeDisposable = System.Reactive.Disposables.CompositeDisposable;
-using RxDisposable = System.Reactive.Disposables.Disposable;
 using RxSchedulerExtensions = System.Reactive.Concurrency.Scheduler;
 using RxSerialDisposable = System.Reactive.Disposables.SerialDisposable;
 using RxSubscribe = System.ObservableExtensions;
@@ -63,18 +62,13 @@ namespace UniRx
 
         public static IConnectableObservable<T> Publish<T>(this IObservable<T> source)
         {
-            System.Reactive.Subjects.IConnectableObservable<T> published = Rx.Publish(source);
-            return new ConnectableObservable<T>(published, published.Connect);
+            return new ConnectableObservable<T>(Rx.Publish(source));
         }
 
+        // The connectable is Publish's, which is System.Reactive's as well.
         public static IObservable<T> RefCount<T>(this IConnectableObservable<T> source)
         {
-            System.Reactive.Subjects.IConnectableObservable<T> connectable = source as System.Reactive.Subjects.IConnectableObservable<T>;
-            if (connectable == null)
-            {
-                connectable = new ConnectableObservable<T>(source, source.Connect);
-            }
-            return Rx.RefCount(connectable);
+            return Rx.RefCount((System.Reactive.Subjects.IConnectableObservable<T>)source);
         }
 
         // Each value with the one before it; the first value only starts the pairs.
