@@ -17,22 +17,7 @@ namespace UniRx
             {
                 UnityEngine.Object unityObject = source as UnityEngine.Object;
                 bool isUnityObject = !ReferenceEquals(unityObject, null);
-                if (source == null || (isUnityObject && unityObject == null))
-                {
-                    observer.OnCompleted();
-                    return RxDisposable.Empty;
-                }
-
-                TProperty current;
-                try
-                {
-                    current = propertySelector(source);
-                }
-                catch (Exception e)
-                {
-                    observer.OnError(e);
-                    return RxDisposable.Empty;
-                }
+                TProperty current = propertySelector(source);
                 observer.OnNext(current);
 
                 IEqualityComparer<TProperty> comparer = EqualityComparer<TProperty>.Default;
@@ -48,16 +33,7 @@ namespace UniRx
                         observer.OnCompleted();
                         return false;
                     }
-                    TProperty next;
-                    try
-                    {
-                        next = propertySelector(source);
-                    }
-                    catch (Exception e)
-                    {
-                        observer.OnError(e);
-                        return false;
-                    }
+                    TProperty next = propertySelector(source);
                     if (!comparer.Equals(current, next))
                     {
                         current = next;
