@@ -1,4 +1,4 @@
-// Stand-in for UniRx's UniRx.MainThreadDispatcher: drives the main-thread schedulers and the
+// Stand-in for UniRx's UniRx.MainThreadDispatcher: drives the main-thread scheduler and the
 // per-frame work (NextFrame, ObserveEveryValueChanged) from the engine's frame loop.
 using System;
 using System.Collections.Generic;
@@ -9,7 +9,6 @@ namespace UniRx
     internal static class MainThreadDispatcher
     {
         internal static readonly EngineScheduler MainThread;
-        internal static readonly EngineScheduler MainThreadIgnoreTimeScale;
 
         // Each returns false once it is done; it is then dropped.
         private static List<Func<bool>> frameWork = new List<Func<bool>>();
@@ -17,7 +16,6 @@ namespace UniRx
         static MainThreadDispatcher()
         {
             MainThread = new EngineScheduler(() => Time.time);
-            MainThreadIgnoreTimeScale = new EngineScheduler(() => Time.unscaledTime);
             Engine.onUpdate += OnUpdate;
             Engine.onReset += OnReset;
         }
@@ -28,16 +26,9 @@ namespace UniRx
             frameWork.Add(tick);
         }
 
-        // An exception escaping a main-thread action is logged and the frame goes on.
-        internal static void Report(Exception e)
-        {
-            Debug.LogException(e);
-        }
-
         private static void OnUpdate()
         {
             MainThread.Advance();
-            MainThreadIgnoreTimeScale.Advance();
 
             // Work added while this runs waits for the next frame.
             List<Func<bool>> current = frameWork;
@@ -45,17 +36,7 @@ namespace UniRx
             List<Func<bool>> kept = new List<Func<bool>>();
             foreach (Func<bool> tick in current)
             {
-                bool keep;
-                try
-                {
-                    keep = tick();
-                }
-                catch (Exception e)
-                {
-                    Report(e);
-                    keep = false;
-                }
-                if (keep)
+                if (tick())
                 {
                     kept.Add(tick);
                 }
@@ -68,7 +49,6 @@ namespace UniRx
         {
             frameWork.Clear();
             MainThread.Reset();
-            MainThreadIgnoreTimeScale.Reset();
         }
     }
 }

@@ -1,8 +1,7 @@
-// Stand-in for UniRx's UniRx.IScheduler and UniRx.Scheduler: the main-thread schedulers, here
-// virtual-time schedulers that follow the engine's clock.
+// Stand-in for UniRx's UniRx.IScheduler and UniRx.Scheduler: the main-thread scheduler, here a
+// virtual-time scheduler that follows the engine's clock.
 using System;
 using System.Reactive.Concurrency;
-using RxDisposable = System.Reactive.Disposables.Disposable;
 using RxScheduler = System.Reactive.Concurrency.IScheduler;
 
 namespace UniRx
@@ -20,10 +19,10 @@ namespace UniRx
             get { return MainThreadDispatcher.MainThread; }
         }
 
-        // Follows Time.unscaledTime.
+        // No time scale here: the same scheduler as MainThread.
         public static IScheduler MainThreadIgnoreTimeScale
         {
-            get { return MainThreadDispatcher.MainThreadIgnoreTimeScale; }
+            get { return MainThreadDispatcher.MainThread; }
         }
 
         internal static RxScheduler ToRx(IScheduler scheduler)
@@ -39,7 +38,7 @@ namespace UniRx
 
     // A System.Reactive scheduler over a HistoricalScheduler that the dispatcher advances to the
     // engine's clock each frame. Outside that advance, Now is the engine's time of this frame, so
-    // a due time counts from the moment of the call. A failing action is logged, as Unity does.
+    // a due time counts from the moment of the call.
     internal sealed class EngineScheduler : IScheduler, RxScheduler
     {
         private static readonly DateTimeOffset Origin = new DateTimeOffset(2000, 1, 1, 0, 0, 0, TimeSpan.Zero);
@@ -87,41 +86,24 @@ namespace UniRx
 
         public IDisposable Schedule<TState>(TState state, Func<RxScheduler, TState, IDisposable> action)
         {
-            return clock.ScheduleAbsolute(state, Now, Guard(action));
+            return clock.ScheduleAbsolute(state, Now, OnThis(action));
         }
 
         public IDisposable Schedule<TState>(TState state, TimeSpan dueTime, Func<RxScheduler, TState, IDisposable> action)
         {
-            if (dueTime < TimeSpan.Zero)
-            {
-                dueTime = TimeSpan.Zero;
-            }
-            return clock.ScheduleAbsolute(state, Now + dueTime, Guard(action));
+            return clock.ScheduleAbsolute(state, Now + dueTime, OnThis(action));
         }
 
         public IDisposable Schedule<TState>(TState state, DateTimeOffset dueTime, Func<RxScheduler, TState, IDisposable> action)
         {
-            if (dueTime < clock.Clock)
-            {
-                dueTime = clock.Clock;
-            }
-            return clock.ScheduleAbsolute(state, dueTime, Guard(action));
+            return clock.ScheduleAbsolute(state, dueTime, OnThis(action));
         }
 
-        private Func<RxScheduler, TState, IDisposable> Guard<TState>(Func<RxScheduler, TState, IDisposable> action)
+        // The action is given this scheduler, not the clock, so that what it schedules in turn
+        // goes through this one too.
+        private Func<RxScheduler, TState, IDisposable> OnThis<TState>(Func<RxScheduler, TState, IDisposable> action)
         {
-            return (_, state) =>
-            {
-                try
-                {
-                    return action(this, state);
-                }
-                catch (Exception e)
-                {
-                    MainThreadDispatcher.Report(e);
-                    return RxDisposable.Empty;
-                }
-            };
+            return (_, state) => action(this, state);
         }
 
         // Engine seconds, rounded to 0.1 ms so that float drift does not move a due time to the
