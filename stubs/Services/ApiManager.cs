@@ -19,43 +19,27 @@ public static class ApiManager
     }
 
     /// <summary>
-    /// Sends the request (an enum of the game's requests) and gives its answer as T; what the
-    /// backend cannot answer rejects the promise. gameEnd answers one reward per argument: its
-    /// name as label, its number as value.
+    /// Sends the request (the game sends only gameEnd) and gives its answer as T: one reward per
+    /// argument, its name as label, its number as value. An unreachable backend rejects the
+    /// promise.
     /// </summary>
     public static Promise<T> SendRequest<T>(Enum request, Dictionary<string, string> args)
     {
-        try
+        if (!online)
         {
-            if (!online)
-            {
-                throw new Exception("backend unreachable");
-            }
-            string json;
-            switch (request.ToString())
-            {
-                case "gameEnd":
-                    json = JsonSerializer.Serialize(args.Select(x => new Dictionary<string, object>
-                    {
-                        { "label", x.Key },
-                        { "value", int.Parse(x.Value) }
-                    }));
-                    break;
-                default:
-                    throw new Exception("unknown request " + request);
-            }
-            Debug.Log("ApiManager: " + request + " answered " + json);
-            return Promise<T>.Resolved(JsonSerializer.Deserialize<T>(json, new JsonSerializerOptions { IncludeFields = true }));
+            return Promise<T>.Rejected(new Exception("backend unreachable"));
         }
-        catch (Exception e)
+        string json = JsonSerializer.Serialize(args.Select(x => new Dictionary<string, object>
         {
-            return Promise<T>.Rejected(e);
-        }
+            { "label", x.Key },
+            { "value", int.Parse(x.Value) }
+        }));
+        Debug.Log("ApiManager: " + request + " answered " + json);
+        return Promise<T>.Resolved(JsonSerializer.Deserialize<T>(json, new JsonSerializerOptions { IncludeFields = true }));
     }
 
     /// <summary>
-    /// An answer, resolved with a value or rejected with an exception. An exception thrown by a
-    /// Then handler rejects the promise it returns.
+    /// An answer, resolved with a value or rejected with an exception.
     /// </summary>
     public class Promise<T>
     {
@@ -74,19 +58,11 @@ public static class ApiManager
 
         public Promise<T> Then(Action<T> onResolved)
         {
-            if (_error != null)
-            {
-                return this;
-            }
-            try
+            if (_error == null)
             {
                 onResolved(_value);
-                return this;
             }
-            catch (Exception e)
-            {
-                return Rejected(e);
-            }
+            return this;
         }
 
         public Promise<T> Catch(Action<Exception> onRejected)
