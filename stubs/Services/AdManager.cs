@@ -1,5 +1,5 @@
-// Stand-in for the game's ad service (PropHunt.Advertisement.AdManager): logs each ad shown and
-// calls back.
+// Stand-in for the game's ad service (PropHunt.Advertisement.AdManager): counts and logs each ad
+// shown.
 using System;
 using UnityEngine;
 
@@ -18,13 +18,12 @@ namespace PropHunt.Advertisement
         }
 
         /// <summary>
-        /// Shows the round-end ad, then calls back when given a callback.
+        /// Shows the round-end ad. The game gives no callback, so none is called.
         /// </summary>
         public static void RoundEnd(Action callback)
         {
             shown++;
             Debug.Log("Ad shown: round end");
-            callback?.Invoke();
         }
     }
 }
