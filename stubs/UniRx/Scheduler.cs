@@ -25,14 +25,10 @@ namespace UniRx
             get { return MainThreadDispatcher.MainThread; }
         }
 
+        // The scheduler is MainThread, which is System.Reactive's as well.
         internal static RxScheduler ToRx(IScheduler scheduler)
         {
-            RxScheduler result = scheduler as RxScheduler;
-            if (result == null)
-            {
-                throw new ArgumentException("Only the schedulers of UniRx.Scheduler can be used.", "scheduler");
-            }
-            return result;
+            return (RxScheduler)scheduler;
         }
     }
 
