@@ -26,9 +26,7 @@ namespace UnityEngine
         public static void RunFrame(float deltaTime = 0.02f)
         {
             Time.deltaTime = deltaTime;
-            Time.unscaledDeltaTime = deltaTime;
             Time.time += deltaTime;
-            Time.unscaledTime += deltaTime;
             Time.frameCount++;
 
             foreach (var b in Behaviours().Where(x => !x.started))
@@ -88,7 +86,7 @@ namespace UnityEngine
             coroutines.Clear();
             invokes.Clear();
             destroyQueue.Clear();
-            Time.time = Time.unscaledTime = Time.deltaTime = Time.unscaledDeltaTime = 0;
+            Time.time = Time.deltaTime = 0;
             Time.frameCount = 0;
             PlayerPrefs.DeleteAll();
             Application.isMobilePlatform = false;

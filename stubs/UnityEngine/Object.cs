@@ -41,11 +41,6 @@ namespace UnityEngine
             return other is Object o ? this == o : other == null && destroyed;
         }
 
-        public override int GetHashCode()
-        {
-            return base.GetHashCode();
-        }
-
         public override string ToString()
         {
             return name;

@@ -12,10 +12,6 @@ namespace UnityEngine
 
         public static float deltaTime { get; internal set; }
 
-        public static float unscaledTime { get; internal set; }
-
-        public static float unscaledDeltaTime { get; internal set; }
-
         public static int frameCount { get; internal set; }
 
         public static float fixedDeltaTime { get; set; } = 0.02f;
@@ -44,11 +40,6 @@ namespace UnityEngine
         public static void LogError(object message)
         {
             Console.WriteLine("Error: " + message);
-        }
-
-        public static void LogException(Exception exception)
-        {
-            Console.WriteLine("Exception: " + exception);
         }
 
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0)
