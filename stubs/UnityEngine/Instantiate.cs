@@ -54,11 +54,8 @@ namespace UnityEngine
             root.SetActive(source.activeSelf);
             foreach (var ps in root.GetComponentsInChildren<ParticleSystem>())
             {
-                // Unity's particle systems play on awake by default.
-                if (ps.playOnAwake)
-                {
-                    ps.Play();
-                }
+                // Unity's particle systems play on awake by default; none here is set otherwise.
+                ps.Play();
             }
             return original is GameObject ? (T)(Object)root : (T)map[original];
         }

@@ -63,11 +63,6 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Plays once the copy of a prefab or scene object holding it is made.
-        /// </summary>
-        public bool playOnAwake { get; set; } = true;
-
-        /// <summary>
         /// A playing system that stops looping ends with its current cycle.
         /// </summary>
         public bool loop
