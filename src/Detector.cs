@@ -13,8 +13,8 @@ public class Detector : MonoBehaviour
     [SerializeField]
     private float _angle = 10f;
 
-    private Type _type = typeof(Component);
-    private Func<Component, bool>[] _filters = new Func<Component, bool>[0];
+    private Type _type;
+    private Func<Component, bool>[] _filters;
 
     /// <summary>
     /// origin and ignore are not used: it looks from this object and ignores nothing (its caller
