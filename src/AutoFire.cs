@@ -39,12 +39,11 @@ public class AutoFire : bl_MonoBehaviour
     }
 
     public override void OnUpdate() {
-        // && binds tighter than ||, so with _dontShootWithoutTouch off this branch is taken every
-        // frame regardless of aim or a running coroutine.
-        if(_detector.AimedProp != null && _shootCroutine == null && UnityEngine.Input.touchCount > 0 || !_dontShootWithoutTouch) {
+        // With _dontShootWithoutTouch off, a touch is not needed to start shooting or to keep it.
+        if(_detector.AimedProp != null && _shootCroutine == null && (UnityEngine.Input.touchCount > 0 || !_dontShootWithoutTouch)) {
             _shootCroutine = StartCoroutine(_Shoot());
         }
-        else if(_shootCroutine != null && UnityEngine.Input.touchCount == 0) {
+        else if(_shootCroutine != null && UnityEngine.Input.touchCount == 0 && _dontShootWithoutTouch) {
             StopCoroutine(_shootCroutine); 
             _shootCroutine = null;
         }

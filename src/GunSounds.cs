@@ -35,8 +35,10 @@ public class GunSounds : MonoBehaviour
     public void OnSwitchFireType()
     {
         if(Source != null && Source.enabled)
+        {
             Source.clip = ReloadSound;
-        Source.Play();
+            Source.Play();
+        }
     }
     /// <summary>
     /// Play the firesounds

@@ -157,14 +157,12 @@ public class RoomSettings : bl_MonoBehaviour
     {
         base.OnPhotonCustomRoomPropertiesChanged(propertiesThatChanged);
 
-        // Because of the else branch, a change that carries both score keys updates only Team 1;
-        // Team 2 catches up on its next change.
         if(propertiesThatChanged.ContainsKey("Team1Score"))
         {
             // Team 1 maps to Team.Delta and Team 2 to Team.Recon.
             Team_1_Score = RoomProperties.GetScore(PhotonNetwork.room, Team.Delta);
         }
-        else if(propertiesThatChanged.ContainsKey("Team2Score"))
+        if(propertiesThatChanged.ContainsKey("Team2Score"))
         {
             Team_2_Score = RoomProperties.GetScore(PhotonNetwork.room, Team.Recon);
         }

@@ -1,5 +1,5 @@
 // Stand-in for UniRx's UniRx.ReadOnlyReactiveProperty<T>: the latest distinct value of a source,
-// given to each new subscriber once there is one.
+// given to each new subscriber once there is one. Dispose ends its subscription to the source.
 using System;
 using System.Collections.Generic;
 using System.Reactive.Subjects;
@@ -7,15 +7,21 @@ using RxSubscribe = System.ObservableExtensions;
 
 namespace UniRx
 {
-    public class ReadOnlyReactiveProperty<T> : IObservable<T>
+    public class ReadOnlyReactiveProperty<T> : IObservable<T>, IDisposable
     {
         private readonly Subject<T> subject = new Subject<T>();
+        private readonly IDisposable source;
         private T value;
         private bool hasValue;
 
         public ReadOnlyReactiveProperty(IObservable<T> source)
         {
-            RxSubscribe.Subscribe(source, OnSourceNext, subject.OnError, subject.OnCompleted);
+            this.source = RxSubscribe.Subscribe(source, OnSourceNext, subject.OnError, subject.OnCompleted);
+        }
+
+        public void Dispose()
+        {
+            source.Dispose();
         }
 
         // default(T) until the source gives a value.

@@ -192,6 +192,7 @@ public class ControlsTests : EngineTest
         Up(b[0]);
         Engine.RunFrame();
         Assert.False(b[2].IsPressed() || b[2].gameObject.activeSelf);
+        Assert.Equal(1, b[0].GetComponent<CanvasGroup>().alpha);
         Assert.Same(b[2].iconImg.sprite, b[0].iconImg.sprite);
         Assert.Equal(20, b[0].GetComponent<BonusPriceUI>().Price);
     }

@@ -156,6 +156,7 @@ public class RoundTests : EngineTest
         Assert.False(aborted);
         Engine.Run(6, 0.5f);
         Assert.True(aborted);
+        Assert.Equal(false, PhotonNetwork.room.CustomProperties[RoomProperties.RESTARTING]);
     }
 
     [Theory]

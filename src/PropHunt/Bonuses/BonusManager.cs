@@ -55,6 +55,7 @@ namespace PropHunt.Bonuses
             // The input index is 1-based: index 1 selects PlayerEquip[0].
             if(PropHunt.Input.Input.Bonus(ref index)) {
                 BonusBase bonus = PlayerEquip[index - 1];
+                if (bonus == null) { return; }
                 // A bonus that cannot apply shows its error only when one is set.
                 if (bonus.canApply) { bonus.ApplyBonus(); }
                 else if(bonus.applyError != null) {
@@ -66,8 +67,8 @@ namespace PropHunt.Bonuses
         [PunRPC]
         public void _ApplyBonus(int bonusId, Dictionary<string, string> parameters)
         {
-            // Throws if no bonus on this player has the given id, since Find returns null.
-            AllBonuses.Find(x => x.bonusId == bonusId).ApplyRemote(parameters);
+            // An id that no bonus on this player has is ignored.
+            AllBonuses.Find(x => x != null && x.bonusId == bonusId)?.ApplyRemote(parameters);
         }
 
         public void ChangeTo(int eqippedIndex, int allIndex)
@@ -80,8 +81,8 @@ namespace PropHunt.Bonuses
         public BonusBase GetGunOnListById(int id)
         {
             BonusBase result = null;
-            if (AllBonuses.Exists(x => x.bonusId == id)) {
-                result = AllBonuses.Find(x => x.bonusId == id);
+            if (AllBonuses.Exists(x => x != null && x.bonusId == id)) {
+                result = AllBonuses.Find(x => x != null && x.bonusId == id);
             } else {
                Debug.LogError($"Bonus: {id} has not been added on this player list.");
             }

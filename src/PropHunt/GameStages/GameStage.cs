@@ -74,6 +74,7 @@ namespace PropHunt.GameStages
 
             if (timeStage != null)
             {
+                timeStage.AddTo(disposable);
                 timeStage
                     .Where(_ => PhotonNetwork.room != null)
                     .Subscribe(x =>

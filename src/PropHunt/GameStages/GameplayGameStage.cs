@@ -71,7 +71,7 @@ namespace PropHunt.GameStages
           .Subscribe(x =>   {
             if (x)            
               MessageSystem.AddSystemMessage(GameTexts.ONE_MINUTE_LEFT, Single.NaN, UI.Messaging.MessageType.warning);
-            else
+            else if (PlayerProperties.IsPlaying(PhotonNetwork.player))
               MessageSystem.HideConstantMessage();
           })
           .AddTo(this.disposable);

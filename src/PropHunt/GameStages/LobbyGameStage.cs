@@ -38,7 +38,7 @@ namespace PropHunt.GameStages
             if (x == 0)
                {           
                 this.uiStatus.Value = string.Format(GameTexts.LobbyStatusTime, PH_Events.ToStringTime(x));                 
-                Observable.Timer(TimeSpan.FromSeconds(1.0d)).Take(1).Subscribe(_ => 
+                Observable.Timer(TimeSpan.FromSeconds(1.0d)).Where(_ => PhotonNetwork.room != null).Take(1).Subscribe(_ => 
                   {                    
                     this.uiStatus.Value = string.Format(GameTexts.LobbyStatusPlayers, minGamePlayers - PhotonNetwork.room.PlayerCount).ToUpper();
                   }).AddTo(this);

@@ -25,7 +25,7 @@ namespace PropHunt.GameStages
     {
       base.Complete();
       if (PhotonNetwork.isMasterClient)
-        RoomProperties.SetRestarting(PhotonNetwork.room, true);
+        RoomProperties.SetRestarting(PhotonNetwork.room, false);
     }
     internal override void Stop() {
       MessageSystem.HideConstantMessage();

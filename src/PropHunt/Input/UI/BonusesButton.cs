@@ -101,6 +101,7 @@ namespace PropHunt.Input.UI
                     _button.GetComponent<CanvasGroup>().alpha = 0;
                     yield return null;
                 }
+                _button.GetComponent<CanvasGroup>().alpha = 1;
             }
         }
 
