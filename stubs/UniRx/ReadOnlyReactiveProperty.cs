@@ -10,18 +10,18 @@ namespace UniRx
     public class ReadOnlyReactiveProperty<T> : IObservable<T>, IDisposable
     {
         private readonly Subject<T> subject = new Subject<T>();
-        private readonly IDisposable source;
+        private readonly IDisposable subscription;
         private T value;
         private bool hasValue;
 
         public ReadOnlyReactiveProperty(IObservable<T> source)
         {
-            this.source = RxSubscribe.Subscribe(source, OnSourceNext, subject.OnError, subject.OnCompleted);
+            subscription = RxSubscribe.Subscribe(source, OnSourceNext, subject.OnError, subject.OnCompleted);
         }
 
         public void Dispose()
         {
-            source.Dispose();
+            subscription.Dispose();
         }
 
         // default(T) until the source gives a value.
