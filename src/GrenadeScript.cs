@@ -70,10 +70,9 @@ public class GrenadeScript : MonoBehaviour
 
     private void _Explode()
     {
-        var pv = PhotonView.Get(this);
         // The explosion faces along the flight velocity. The RPC reaches all clients, each of
         // which spawns it and destroys its copy of the grenade.
-        pv.RPC("_InstantiateExplosion", PhotonTargets.All, transform.position, 
+        _pv.RPC("_InstantiateExplosion", PhotonTargets.All, transform.position, 
             Quaternion.FromToRotation(Vector3.forward, GetComponent<Rigidbody>().velocity));
         // Destroy is deferred to the end of the frame, so the position is still valid here.
         _ApplyEffect();

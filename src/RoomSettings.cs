@@ -128,8 +128,7 @@ public class RoomSettings : bl_MonoBehaviour
     void GetRoomInfo()
     {
         ExitGames.Client.Photon.Hashtable r = PhotonNetwork.room.CustomProperties;
-        var rm = GetGameMode;
-        m_GameMode = rm;
+        m_GameMode = GetGameMode;
 
         // Unboxing cast: this throws if the room was created without a "GamePerRounds" property.
         _roomRoundStyle  = (RoundStyle) r["GamePerRounds"];
@@ -229,9 +228,7 @@ public class RoomSettings : bl_MonoBehaviour
         // every client loads.
         int next = 0;
         // Determine round style and load according level
-        var x = _roomRoundStyle;
-
-        switch (x)
+        switch (_roomRoundStyle)
         {
             case RoundStyle.OneMacht:
                 // Return to the lobby
@@ -413,9 +410,8 @@ public class RoomSettings : bl_MonoBehaviour
         }
 
         ApiManager.SendRequest<Reward[]>(Request.gameEnd, args)
-                  .Then(x =>
+                  .Then(rewards =>
                         {
-                            var rewards = x;
                             Debug.Log("success gameend request");
                             // The reply can arrive after Awake ran with no GameUI yet, so the
                             // reference is looked up again here.

@@ -54,7 +54,7 @@ namespace PropHunt.GameStages
 
     internal override void Stop()
 		{
-			if ((bool) this.gameUI)
+			if (this.gameUI)
 			{
 				this.gameUI.ShowMenu(false);
 				this.gameUI.FinalUI.SetActive(false);
