@@ -69,7 +69,7 @@ public class RoomLobby : RoomStage
         // A full room cuts the wait to 5 seconds.
         if (PhotonNetwork.playerList.Length == _maxPlayers)
         {
-            duration = 5f;
+            duration = k_waitPerPlayer;
         }
 
         _timer.Launch(RoomProperties.GetStageStartRef(PhotonNetwork.room), duration);

@@ -156,12 +156,12 @@ public class RoomSettings : bl_MonoBehaviour
     {
         base.OnPhotonCustomRoomPropertiesChanged(propertiesThatChanged);
 
-        if(propertiesThatChanged.ContainsKey("Team1Score"))
+        if(propertiesThatChanged.ContainsKey(RoomProperties.TEAM1_SCORE))
         {
             // Team 1 maps to Team.Delta and Team 2 to Team.Recon.
             Team_1_Score = RoomProperties.GetScore(PhotonNetwork.room, Team.Delta);
         }
-        if(propertiesThatChanged.ContainsKey("Team2Score"))
+        if(propertiesThatChanged.ContainsKey(RoomProperties.TEAM2_SCORE))
         {
             Team_2_Score = RoomProperties.GetScore(PhotonNetwork.room, Team.Recon);
         }
@@ -288,13 +288,13 @@ public class RoomSettings : bl_MonoBehaviour
                     var props = new ExitGames.Client.Photon.Hashtable()
                     {
                         {
-                            "SceneName", levels[0]
+                            RoomProperties.SCENE, levels[0]
                         },
                         {
                             "LevelName", levels[0]
                         },
                         {
-                            "RoundNumber", 1
+                            RoomProperties.ROUND_NUMBER, 1
                         }
                     };
                     props.Merge(Globals.gameConfig.RoomProps(find));

@@ -136,7 +136,7 @@ namespace PropHunt.GameStages
       PhotonPlayer player = playerAndUpdatedProps[0] as PhotonPlayer;
       Hashtable changedProps = playerAndUpdatedProps[1] as Hashtable;
       // Reacts only to a death count rising above zero; other property updates are ignored.
-      if (player != null && changedProps != null && changedProps.ContainsKey("Deaths") && (int) changedProps["Deaths"] > 0) {        
+      if (player != null && changedProps != null && changedProps.ContainsKey(PlayerProperties.DEATHS) && (int) changedProps[PlayerProperties.DEATHS] > 0) {        
         IEnumerable<PhotonPlayer> playersAlive = PhotonNetwork.playerList.Where(PlayerProperties.IsPlaying);
         IEnumerable<PhotonPlayer> deltasAlive = playersAlive.Where(x => PlayerProperties.GetPlayerTeam(x) == Team.Delta && PlayerProperties.GetDeaths(x) == 0);
         IEnumerable<PhotonPlayer> reconsAlive = playersAlive.Where(x => PlayerProperties.GetPlayerTeam(x) == Team.Recon && PlayerProperties.GetDeaths(x) == 0);
