@@ -423,14 +423,14 @@ public class RoomSettings : bl_MonoBehaviour
                             UIReferences.SetRewards(rewards);
 
                             // Example: rewards worth 10 and 25 add 35 to the local money total.
-                            var m = 0;
+                            var money = 0;
 
                             foreach (var r in rewards)
                             {
-                                m += r.value;
+                                money += r.value;
                             }
 
-                            PlayerInfo.Instance.money += m;
+                            PlayerInfo.Instance.money += money;
                         })
                   .Catch(e =>
                          {

@@ -480,9 +480,9 @@ namespace PropHunt.GameStages
 
         public static string ToStringTime(this double time)
         {
-            var timeSpawn = TimeSpan.FromSeconds(time);
-            var min = timeSpawn.Minutes;
-            var sec = timeSpawn.Seconds;
+            var timeSpan = TimeSpan.FromSeconds(time);
+            var min = timeSpan.Minutes;
+            var sec = timeSpan.Seconds;
             string result = min.ToString("00") + ":" + sec.ToString("00");
 
             return result;

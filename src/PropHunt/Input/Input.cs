@@ -231,10 +231,10 @@ namespace PropHunt.Input
         public static bool Prev(Input instance = null) =>
             _GetButton(instance, x => x.prevButton, PressType.OnPress, "Fire2");
 
-        public static bool Bonus(ref int num, Input instance = null)
+        public static bool Bonus(ref int number, Input instance = null)
         {
             // All four buttons are read before choosing. The lowest number wins if several fire in
-            // one frame, and num stays unchanged when none fire.
+            // one frame, and number stays unchanged when none fire.
             bool isBonus1 = 
                 _GetButton(instance, x => x.bonus1Button, PressType.OnPress, "Bonus1");
             bool isBonus2 = 
@@ -245,19 +245,19 @@ namespace PropHunt.Input
                 _GetButton(instance, x => x.bonus4Button, PressType.OnPress, "Bonus4");
 			if (isBonus1)
 			{
-				num = 1;
+				number = 1;
 			}
 			else if (isBonus2)
 			{
-				num = 2;
+				number = 2;
 			}
 			else if (isBonus3)
 			{
-				num = 3;
+				number = 3;
 			}
 			else if (isBonus4)
 			{
-				num = 4;
+				number = 4;
 			}
 
 			return isBonus1 || isBonus2 || isBonus3 || isBonus4;

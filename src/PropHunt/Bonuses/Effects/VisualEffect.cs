@@ -26,8 +26,8 @@ namespace PropHunt.Bonuses.Effects
                     if(ps.shape.shapeType == ParticleSystemShapeType.MeshRenderer) {
                         // ShapeModule is a struct view onto the particle system, so assigning
                         // through the copy still changes the system.
-                        ParticleSystem.ShapeModule main = ps.shape;
-                        main.meshRenderer = mr;
+                        ParticleSystem.ShapeModule shape = ps.shape;
+                        shape.meshRenderer = mr;
                     }
                 }
 
